@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Management;
+using M_Model.Model;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 

@@ -1,4 +1,3 @@
-using LogFileHelper;
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CommonHelper.Util;
-using CommonHelper.Message;
 using System.Collections.ObjectModel;
 
 namespace CommonHelper.SingleClass
