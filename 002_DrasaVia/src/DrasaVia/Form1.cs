@@ -23,6 +23,9 @@ namespace DrasaVia
             // The polling thread sets fields and reads this.Handle without marshalling to the UI
             // thread, which this switch allows.
             Control.CheckForIllegalCrossThreadCalls = false;
+            // The window is created here, on the UI thread, before the polling thread reads
+            // this.Handle; created there, its messages would go to a thread with no message loop.
+            CreateHandle();
             ConnectSoftKeyBoard();
         }
 

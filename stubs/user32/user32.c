@@ -1,0 +1,348 @@
+/*
+ * Stand-in for Windows' user32.dll under Mono on Linux (X11, XTest): only the functions that
+ * DrasaVia and CommonHelper call. Window calls answer from the X server. Under Mono a control's
+ * Handle is an X window whose parent (its "frame") carries the name; the frame is looked through.
+ * SendMessage(WM_COPYDATA) to a window that no code in this process has subclassed stands in for
+ * the host program's window: it prints one line with the target handle and the text.
+ */
+#define _GNU_SOURCE
+#include <X11/Xlib.h>
+#include <X11/Xutil.h>
+#include <X11/keysym.h>
+#include <X11/extensions/XTest.h>
+#include <pthread.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <string.h>
+#include <sys/mman.h>
+
+#define WM_GETTEXT 0x000D
+#define WM_GETTEXTLENGTH 0x000E
+#define WM_COPYDATA 0x004A
+#define TB_GETBUTTONSIZE 0x0441
+#define GWL_WNDPROC (-4)
+
+typedef struct { int x, y; } POINT;
+typedef struct { int left, top, right, bottom; } RECT;
+typedef struct { intptr_t dwData; int cbData; char *lpData; } COPYDATASTRUCT;
+typedef int (*WNDPROC)(intptr_t hwnd, int msg, int wParam, int lParam);
+
+static Display *display;
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+
+static Display *dpy(void)
+{
+    pthread_mutex_lock(&lock);
+    if (!display)
+        display = XOpenDisplay(NULL);
+    pthread_mutex_unlock(&lock);
+    return display;
+}
+
+/* ---- window tree ---- */
+
+static int has_name(Window w)
+{
+    char *name = NULL;
+    int ok = XFetchName(dpy(), w, &name) && name;
+    if (name)
+        XFree(name);
+    return ok;
+}
+
+static Window parent_of(Window w)
+{
+    Window root = 0, parent = 0, *children = NULL;
+    unsigned int n = 0;
+    if (!w || !XQueryTree(dpy(), w, &root, &parent, &children, &n))
+        return 0;
+    if (children)
+        XFree(children);
+    return parent == root ? 0 : parent;
+}
+
+/* The unnamed window's parent whose only child it is: Mono's frame around a control. */
+static Window frame_of(Window w)
+{
+    Window p = parent_of(w), root, parent, *children = NULL;
+    unsigned int n = 0;
+    if (!p || has_name(w) || !XQueryTree(dpy(), p, &root, &parent, &children, &n))
+        return 0;
+    if (children)
+        XFree(children);
+    return n == 1 ? p : 0;
+}
+
+static int text_of(Window w, char *buf, int max)
+{
+    char *name = NULL;
+    int len = 0;
+    if (w && !(XFetchName(dpy(), w, &name) && name) && frame_of(w))
+        XFetchName(dpy(), frame_of(w), &name);
+    if (name) {
+        len = (int)strlen(name);
+        if (buf && max > 0) {
+            len = len < max - 1 ? len : max - 1;
+            memcpy(buf, name, len);
+            buf[len] = 0;
+        }
+        XFree(name);
+    } else if (buf && max > 0) {
+        buf[0] = 0;
+    }
+    return len;
+}
+
+Window WindowFromPoint(POINT pt)
+{
+    Display *d = dpy();
+    Window root = DefaultRootWindow(d), w = root, child = 0;
+    int x, y;
+    while (XTranslateCoordinates(d, root, w, pt.x, pt.y, &x, &y, &child) && child)
+        w = child;
+    return w == root ? 0 : w;
+}
+
+int GetWindowText(Window hwnd, char *buf, int max)
+{
+    return text_of(hwnd, buf, max);
+}
+
+int GetClassName(Window hwnd, char *buf, int max)
+{
+    XClassHint hint = { 0 };
+    Window w = frame_of(hwnd) ? frame_of(hwnd) : hwnd;
+    int len = 0;
+    if (buf && max > 0)
+        buf[0] = 0;
+    if (hwnd && (XGetClassHint(dpy(), hwnd, &hint) || XGetClassHint(dpy(), w, &hint))) {
+        len = (int)strlen(hint.res_class);
+        if (buf && max > 0) {
+            len = len < max - 1 ? len : max - 1;
+            memcpy(buf, hint.res_class, len);
+            buf[len] = 0;
+        }
+        XFree(hint.res_name);
+        XFree(hint.res_class);
+    }
+    return len;
+}
+
+Window GetParent(Window hwnd)
+{
+    Window frame = frame_of(hwnd);
+    return parent_of(frame ? frame : hwnd);
+}
+
+int GetWindowRect(Window hwnd, RECT *rect)
+{
+    XWindowAttributes a;
+    Window child;
+    int x, y;
+    if (!hwnd || !XGetWindowAttributes(dpy(), hwnd, &a))
+        return 0;
+    XTranslateCoordinates(dpy(), hwnd, DefaultRootWindow(dpy()), 0, 0, &x, &y, &child);
+    rect->left = x;
+    rect->top = y;
+    rect->right = x + a.width;
+    rect->bottom = y + a.height;
+    return 1;
+}
+
+/* ---- window procedures ---- */
+
+/* Procedures are handed out as small ids, since callers keep them in an int. Id 1 is the
+ * window's own procedure: DefaultProc below. */
+#define MAX_PROCS 256
+static WNDPROC procs[MAX_PROCS];
+static int proc_count = 1;
+static struct { Window hwnd; int proc; } kept[MAX_PROCS];
+static int kept_count;
+static char *low_buffer;
+
+static int *kept_proc(Window hwnd)
+{
+    for (int i = 0; i < kept_count; i++)
+        if (kept[i].hwnd == hwnd)
+            return &kept[i].proc;
+    if (kept_count == MAX_PROCS)
+        return NULL;
+    kept[kept_count].hwnd = hwnd;
+    kept[kept_count].proc = 1;
+    return &kept[kept_count++].proc;
+}
+
+static intptr_t DefaultProc(Window hwnd, int msg, intptr_t wParam, intptr_t lParam)
+{
+    XWindowAttributes a;
+    switch (msg) {
+    case WM_COPYDATA: {
+        COPYDATASTRUCT *cds = (COPYDATASTRUCT *)lParam;
+        printf("WM_COPYDATA to window %lu: %s\n", (unsigned long)hwnd, cds && cds->lpData ? cds->lpData : "");
+        fflush(stdout);
+        return 1;
+    }
+    case WM_GETTEXTLENGTH:
+        return text_of(hwnd, NULL, 0);
+    case WM_GETTEXT:
+        return text_of(hwnd, (char *)lParam, (int)wParam);
+    case TB_GETBUTTONSIZE:
+        /* Square buttons as high as the toolbar: height in both words. */
+        if (!XGetWindowAttributes(dpy(), hwnd, &a))
+            return 0;
+        return (a.height & 0xFFFF) | ((a.height & 0xFFFF) << 16);
+    }
+    return 0;
+}
+
+/* The data of WM_COPYDATA copied where a 32-bit lParam can point to it, as Windows copies it
+ * for the receiving window. */
+static intptr_t copy_low(intptr_t lParam)
+{
+    COPYDATASTRUCT *src = (COPYDATASTRUCT *)lParam, *dst;
+    size_t len = src->lpData ? strlen(src->lpData) + 1 : 0;
+    if (!low_buffer) {
+        for (uintptr_t hint = 0x10000000; hint < 0x70000000 && !low_buffer; hint += 0x01000000) {
+            void *p = mmap((void *)hint, 1 << 20, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_FIXED_NOREPLACE, -1, 0);
+            if (p != MAP_FAILED)
+                low_buffer = p;
+        }
+        if (!low_buffer)
+            return 0;
+    }
+    if (len > (1 << 20) - sizeof(COPYDATASTRUCT))
+        len = (1 << 20) - sizeof(COPYDATASTRUCT);
+    dst = (COPYDATASTRUCT *)low_buffer;
+    *dst = *src;
+    dst->lpData = src->lpData ? low_buffer + sizeof(COPYDATASTRUCT) : NULL;
+    if (len) {
+        memcpy(dst->lpData, src->lpData, len);
+        dst->lpData[len - 1] = 0;
+    }
+    return (intptr_t)dst;
+}
+
+static intptr_t call_proc(int id, Window hwnd, int msg, intptr_t wParam, intptr_t lParam)
+{
+    if (id <= 1 || id >= proc_count)
+        return DefaultProc(hwnd, msg, wParam, lParam);
+    return procs[id](hwnd, msg, (int)wParam, (int)lParam);
+}
+
+int SetWindowLongA(Window hwnd, int index, intptr_t value)
+{
+    int *proc, old, id = 0;
+    if (index != GWL_WNDPROC || !(proc = kept_proc(hwnd)))
+        return 0;
+    if (value > 0 && value < proc_count) {
+        id = (int)value;
+    } else if (value && proc_count < MAX_PROCS) {
+        procs[proc_count] = (WNDPROC)value;
+        id = proc_count++;
+    }
+    old = *proc;
+    if (id)
+        *proc = id;
+    return old;
+}
+
+int CallWindowProc(int windowProc, Window hwnd, int msg, int wParam, int lParam)
+{
+    return (int)call_proc(windowProc, hwnd, msg, wParam, (intptr_t)lParam);
+}
+
+intptr_t SendMessage(Window hwnd, int msg, intptr_t wParam, intptr_t lParam)
+{
+    int *proc = kept_proc(hwnd);
+    int id = proc ? *proc : 1;
+    if (id > 1 && msg == WM_COPYDATA)
+        lParam = copy_low(lParam);
+    return call_proc(id, hwnd, msg, wParam, lParam);
+}
+
+int ChangeWindowMessageFilter(unsigned int message, int action)
+{
+    return 1;
+}
+
+/* ---- keyboard, Windows' US layout ---- */
+
+static const char *shifted = "~!@#$%^&*()_+{}|:\"<>?";
+static const char *unshifted = "`1234567890-=[]\\;',./";
+static const unsigned char oem_vk[] = { 0xC0, '1', '2', '3', '4', '5', '6', '7', '8', '9', '0', 0xBD, 0xBB, 0xDB, 0xDD, 0xDC, 0xBA, 0xDE, 0xBC, 0xBE, 0xBF };
+
+int VkKeyScan(unsigned int ch)
+{
+    const char *p;
+    ch &= 0xFFFF;
+    if (ch >= 'a' && ch <= 'z')
+        return ch - 'a' + 'A';
+    if (ch >= 'A' && ch <= 'Z')
+        return 0x100 | ch;
+    if (ch == ' ' || ch == '\r' || ch == '\t' || ch == '\b' || ch == 0x1B)
+        return ch;
+    if (ch == '\n')
+        return 0x200 | '\r';
+    if (ch && (p = strchr(unshifted, (int)ch)))
+        return oem_vk[p - unshifted];
+    if (ch && (p = strchr(shifted, (int)ch)))
+        return 0x100 | oem_vk[p - shifted];
+    return -1;
+}
+
+static KeySym keysym_of(unsigned char vk)
+{
+    const char *p;
+    if ((vk >= 'A' && vk <= 'Z') || (vk >= '0' && vk <= '9'))
+        return vk >= 'A' ? XK_a + (vk - 'A') : XK_0 + (vk - '0');
+    switch (vk) {
+    case 0x08: return XK_BackSpace;
+    case 0x09: return XK_Tab;
+    case 0x0D: return XK_Return;
+    case 0x10: case 0xA0: return XK_Shift_L;
+    case 0xA1: return XK_Shift_R;
+    case 0x11: case 0xA2: return XK_Control_L;
+    case 0x12: return XK_Alt_L;
+    case 0x14: return XK_Caps_Lock;
+    case 0x1B: return XK_Escape;
+    case 0x20: return XK_space;
+    case 0x25: return XK_Left;
+    case 0x26: return XK_Up;
+    case 0x27: return XK_Right;
+    case 0x28: return XK_Down;
+    case 0x2E: return XK_Delete;
+    }
+    if ((p = memchr(oem_vk, vk, sizeof oem_vk)) && vk > '9')
+        return (KeySym)unshifted[p - (const char *)oem_vk];
+    return NoSymbol;
+}
+
+int keybd_event(unsigned char bVk, unsigned char bScan, int dwFlags, int dwExtraInfo)
+{
+    Display *d = dpy();
+    KeySym sym = keysym_of(bVk);
+    KeyCode code = sym == NoSymbol || !d ? 0 : XKeysymToKeycode(d, sym);
+    if (!code)
+        return 0;
+    pthread_mutex_lock(&lock);
+    XTestFakeKeyEvent(d, code, (dwFlags & 0x2) ? False : True, CurrentTime);
+    XFlush(d);
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+int GetKeyboardState(unsigned char *state)
+{
+    Display *d = dpy();
+    char keys[32];
+    memset(state, 0, 256);
+    if (!d || !XQueryKeymap(d, keys))
+        return 0;
+    for (int vk = 1; vk < 256; vk++) {
+        KeySym sym = keysym_of((unsigned char)vk);
+        KeyCode code = sym == NoSymbol ? 0 : XKeysymToKeycode(d, sym);
+        if (code && (keys[code / 8] & (1 << (code % 8))))
+            state[vk] = 0x80;
+    }
+    return 1;
+}
