@@ -103,9 +103,9 @@ namespace Welbeno
             foreach (byte num in bsArray)
             {
                 if (string.IsNullOrWhiteSpace(str))
-                    str = num.ToString(".");
+                    str = num.ToString();
                 else
-                    str = str + "-" + num.ToString(".");
+                    str = str + "-" + num.ToString();
             }
             return str;
         }
