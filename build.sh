@@ -7,7 +7,7 @@ mkdir -p bin bin/tests
 for dir in stubs/*/; do
   name=$(basename "$dir")
   if ls "$dir"*.c >/dev/null 2>&1; then
-    gcc -shared -fPIC -O2 -Wall -o "bin/lib$name.so" "$dir"*.c -lX11 -lXtst -lpthread
+    gcc -shared -fPIC -O2 -Wall -o "bin/lib$name.so" "$dir"*.c -lX11 -lXtst -lpthread -ldl
     cp "bin/lib$name.so" bin/tests/
   fi
 done

@@ -170,6 +170,7 @@ namespace CommonHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DrawRegion(Rectangle rct, IntPtr handle)
         {
+            DrawRegion(new Region(rct), handle);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@
  * Stand-in for Windows' user32.dll under Mono on Linux (X11, XTest): only the functions that
  * DrasaVia and CommonHelper call. Window calls answer from the X server. Under Mono a control's
  * Handle is an X window whose parent (its "frame") carries the name; the frame is looked through.
+ * GetDC and ReleaseDC are handed on to the gdi32 stand-in beside this library.
  * SendMessage(WM_COPYDATA) to a window that no code in this process has subclassed stands in for
  * the host program's window: it prints one line with the target handle and the text.
  */
@@ -10,6 +11,8 @@
 #include <X11/Xutil.h>
 #include <X11/keysym.h>
 #include <X11/extensions/XTest.h>
+#include <dlfcn.h>
+#include <libgen.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -155,7 +158,7 @@ int GetWindowRect(Window hwnd, RECT *rect)
  * window's own procedure: DefaultProc below. */
 #define MAX_PROCS 256
 static WNDPROC procs[MAX_PROCS];
-static int proc_count = 1;
+static int proc_count = 2;
 static struct { Window hwnd; int proc; } kept[MAX_PROCS];
 static int kept_count;
 static char *low_buffer;
@@ -345,4 +348,31 @@ int GetKeyboardState(unsigned char *state)
             state[vk] = 0x80;
     }
     return 1;
+}
+
+/* ---- device contexts: handed on to the gdi32 stand-in beside this library ---- */
+
+static void *gdi32(const char *name)
+{
+    static void *lib;
+    Dl_info info;
+    char dir[4096], path[4200];
+    if (!lib && dladdr((void *)gdi32, &info) && info.dli_fname) {
+        snprintf(dir, sizeof dir, "%s", info.dli_fname);
+        snprintf(path, sizeof path, "%s/libgdi32.so", dirname(dir));
+        lib = dlopen(path, RTLD_LAZY);
+    }
+    return lib ? dlsym(lib, name) : NULL;
+}
+
+intptr_t GetDC(intptr_t hwnd)
+{
+    intptr_t (*get)(intptr_t) = gdi32("GetDC");
+    return get ? get(hwnd) : 0;
+}
+
+int ReleaseDC(intptr_t hwnd, intptr_t hdc)
+{
+    int (*release)(intptr_t, intptr_t) = gdi32("ReleaseDC");
+    return release ? release(hwnd, hdc) : 0;
 }
