@@ -14,6 +14,7 @@ done
 for script in stubs/*/*.exe; do
   [ -e "$script" ] || continue
   install -m 755 "$script" bin/
+  install -m 755 "$script" bin/tests/
 done
 dotnet build DrasaVia.slnx -nologo -v q -clp:ErrorsOnly
 [ "${1:-}" = test ] || exit 0

@@ -39,10 +39,9 @@ namespace CommonHelper
 
             public override string ToString()
             {
-                // Placeholder {0} is never used, so dwMemoryLoad is passed but not shown; each
-                // label sits one position after its value, e.g. "总的内存" prints ullTotalPhys / 1024
-                // / 1024, so 8589934592 bytes shows as 8192.
-                return string.Format("总的内存:{1}MB,可用内存:{2}MB,可提交内存（包含硬盘）:{3}MB,可提交内存（保证值）:{4}MB,内存使用率:{5}%,分页文件提交的最大容量:{6}MB,未知{7}"
+                // "总的内存" prints ullTotalPhys / 1024 / 1024, so 8589934592 bytes shows as 8192;
+                // the usage percentage is dwMemoryLoad.
+                return string.Format("总的内存:{1}MB,可用内存:{2}MB,可提交内存（包含硬盘）:{3}MB,可提交内存（保证值）:{4}MB,内存使用率:{0}%,分页文件提交的最大容量:{6}MB,未知{7}"
                     , dwMemoryLoad, ullTotalPhys / 1024 / 1024, ullAvailPhys / 1024 / 1024, ullTotalPageFile / 1024 / 1024, ullAvailPageFile / 1024 / 1024,
                     ullTotalVirtual / 1024 / 1024, ullAvailVirtual / 1024 / 1024, ullAvailExtendedVirtual);
             }

@@ -40,7 +40,7 @@ namespace CommonHelper
 						process.StartInfo.CreateNoWindow = true;
 						process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 						process.Start();
-						string value = string.Format("TASKKILL /F /IM \"{0}\"", item + ".exe");
+						string value = string.Format("TASKKILL /F /IM \"{0}\"&exit", item + ".exe");
 						process.StandardInput.WriteLine(value);
 						process.StandardInput.AutoFlush = true;
 						// Reading stdout to its end before WaitForExit keeps a full pipe buffer
@@ -69,9 +69,8 @@ namespace CommonHelper
 				process.StartInfo.CreateNoWindow = true;
 				process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				process.Start();
-				// Because no "exit" is sent, cmd exits only when stdin reaches EOF. That happens
-				// only when the input stream is closed.
-				string value = $"TASKKILL /F /PID {_pid}";
+				// "&exit" closes cmd after the command, so ReadToEnd can reach end of stream.
+				string value = $"TASKKILL /F /PID {_pid}&exit";
 				process.StandardInput.WriteLine(value);
 				process.StandardInput.AutoFlush = true;
 				process.StandardOutput.ReadToEnd();
@@ -160,9 +159,9 @@ namespace CommonHelper
 				}
 				FileInfo fileInfo = new FileInfo(path);
 				ProcessStartInfo processStartInfo = new ProcessStartInfo();
-				// The file name plus WorkingDirectory lets the program start with its own folder
+				// The full path plus WorkingDirectory lets the program start with its own folder
 				// as the current directory. A missing file is ignored silently.
-				processStartInfo.FileName = fileInfo.Name;
+				processStartInfo.FileName = fileInfo.FullName;
 				processStartInfo.WorkingDirectory = fileInfo.DirectoryName;
 				processStartInfo.CreateNoWindow = createNoWindow;
 				if (createNoWindow)
@@ -194,7 +193,7 @@ namespace CommonHelper
 				}
 				FileInfo fileInfo = new FileInfo(path);
 				ProcessStartInfo processStartInfo = new ProcessStartInfo();
-				processStartInfo.FileName = fileInfo.Name;
+				processStartInfo.FileName = fileInfo.FullName;
 				processStartInfo.WorkingDirectory = fileInfo.DirectoryName;
 				processStartInfo.CreateNoWindow = true;
 				processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;

@@ -104,7 +104,7 @@ namespace CommonHelper.SingleClass
             {
                 // Keeps only the folder name, and only if it is 1 to 20 digits, e.g. "...\\1024"
                 // gives "1024" while "...\\tmp" is skipped.
-                tmp = lst[i].Substring(lst[i].LastIndexOf('\\') + 1);
+                tmp = lst[i].Substring(lst[i].LastIndexOf(Path.DirectorySeparatorChar) + 1);
                 if (!Regex.IsMatch(tmp, @"^\d{1,20}$"))
                     continue;
                 ret.Add(tmp);
