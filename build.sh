@@ -26,6 +26,11 @@ xvfb-run -a -s "-screen 0 1024x768x24" mono "$runner" bin/tests/Tests.dll -nosha
 code=${PIPESTATUS[0]}
 set -e
 summary=$(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' bin/tests/result.txt | tail -1)
+if [ -z "$summary" ]; then
+  echo "The test runner stopped before its summary."
+  echo "0 passed, 1 failed"
+  exit 1
+fi
 read -r total errors failed skipped <<<"$(echo "$summary" | tr -dc '0-9 ' | tr -s ' ')"
 echo "$((total - errors - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"
 exit "$code"

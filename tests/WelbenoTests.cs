@@ -125,21 +125,28 @@ namespace Tests
             {
                 HttpListenerContext context;
                 try { context = listener.GetContext(); } catch { return; }
-                var request = context.Request;
-                string body = new StreamReader(request.InputStream).ReadToEnd();
-                lock (seen) seen.Add(request.HttpMethod + " " + request.RawUrl + " " + request.Headers["X-Token"] + " " + body);
-                byte[] answer = request.RawUrl.EndsWith("/file")
-                    ? Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray()
-                    : Encoding.UTF8.GetBytes("answer:" + body);
-                if (request.RawUrl.EndsWith("/slow"))
+                try
                 {
-                    context.Response.SendChunked = true;
-                    context.Response.OutputStream.Write(answer, 0, 1);
-                    context.Response.OutputStream.Flush();
-                    Thread.Sleep(3000);
+                    var request = context.Request;
+                    string body = new StreamReader(request.InputStream).ReadToEnd();
+                    lock (seen) seen.Add(request.HttpMethod + " " + request.RawUrl + " " + request.Headers["X-Token"] + " " + body);
+                    byte[] answer = request.RawUrl.EndsWith("/file")
+                        ? Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray()
+                        : Encoding.UTF8.GetBytes("answer:" + body);
+                    if (request.RawUrl.EndsWith("/slow"))
+                    {
+                        context.Response.SendChunked = true;
+                        context.Response.OutputStream.Write(answer, 0, 1);
+                        context.Response.OutputStream.Flush();
+                        Thread.Sleep(3000);
+                    }
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
                 }
-                context.Response.OutputStream.Write(answer, 0, answer.Length);
-                context.Response.Close();
+                catch (Exception)
+                {
+                    // The listener closed while answering.
+                }
             }
         }
 
@@ -172,16 +179,22 @@ namespace Tests
             string requestLine = null;
             var thread = new Thread(() =>
             {
-                using (var client = proxy.AcceptTcpClient())
-                using (var stream = client.GetStream())
+                try
                 {
-                    var reader = new StreamReader(stream);
-                    requestLine = reader.ReadLine();
-                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-                    byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 7\r\n\r\nproxied");
-                    stream.Write(answer, 0, answer.Length);
+                    using (var client = proxy.AcceptTcpClient())
+                    using (var stream = client.GetStream())
+                    {
+                        var reader = new StreamReader(stream);
+                        requestLine = reader.ReadLine();
+                        while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 7\r\n\r\nproxied");
+                        stream.Write(answer, 0, answer.Length);
+                    }
                 }
-            });
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true };
             thread.Start();
             http.SetProxy("127.0.0.1", port);
             Assert.Equal("http://127.0.0.1:" + port, http.ProxUrlPort);
