@@ -52,6 +52,14 @@ namespace Tests
             }
         }
 
+        private static bool PumpUntil(Func<bool> condition)
+        {
+            var end = DateTime.Now.AddSeconds(5);
+            while (!condition() && DateTime.Now < end)
+                Pump(20);
+            return condition();
+        }
+
         private static WinAPI.POINT At(int x, int y)
         {
             return new WinAPI.POINT { X = x, Y = y };
@@ -143,6 +151,18 @@ namespace Tests
 
             manager.Target = Rectangle.Empty;
             Pump(100);
+            Assert.Equal(white.ToArgb(), Pixel(300, 250).ToArgb());
+
+            // Flashing: each tick draws again; once stopped, the marker stays until cleared.
+            manager.SelectionMode = false;
+            manager.Target = new Rectangle(250, 200, 100, 100);
+            Assert.Equal(inverted, Pixel(300, 250).ToArgb());
+            Assert.True(PumpUntil(() => Pixel(300, 250).ToArgb() == white.ToArgb()));
+            Assert.True(PumpUntil(() => Pixel(300, 250).ToArgb() == inverted));
+            manager.IsContinueHight(false);
+            Pump(700);
+            Assert.Equal(inverted, Pixel(300, 250).ToArgb());
+            manager.Target = Rectangle.Empty;
             Assert.Equal(white.ToArgb(), Pixel(300, 250).ToArgb());
             manager.Dispose();
         }
