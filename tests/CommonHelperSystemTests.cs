@@ -59,11 +59,12 @@ namespace Tests
         }
     }
 
-    public class ProcessHelperTests : IDisposable
+    /// <summary>A test with a folder of its own, removed afterwards.</summary>
+    public abstract class TempFolderTest : IDisposable
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "proc-" + Guid.NewGuid().ToString("N"));
+        protected readonly string dir = Path.Combine(Path.GetTempPath(), "test-" + Guid.NewGuid().ToString("N"));
 
-        public ProcessHelperTests()
+        protected TempFolderTest()
         {
             Directory.CreateDirectory(dir);
         }
@@ -72,7 +73,10 @@ namespace Tests
         {
             Directory.Delete(dir, true);
         }
+    }
 
+    public class ProcessHelperTests : TempFolderTest
+    {
         [Fact]
         public void CommandsAndKillsGoThroughCmd()
         {
@@ -164,20 +168,8 @@ namespace Tests
         }
     }
 
-    public class ShortCutTests : IDisposable
+    public class ShortCutTests : TempFolderTest
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "lnk-" + Guid.NewGuid().ToString("N"));
-
-        public ShortCutTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
-        }
-
         [Fact]
         public void ShortcutsAreCreatedListedAndDeleted()
         {
@@ -211,20 +203,8 @@ namespace Tests
         }
     }
 
-    public class ZipTests : IDisposable
+    public class ZipTests : TempFolderTest
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "zip-" + Guid.NewGuid().ToString("N"));
-
-        public ZipTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
-        }
-
         [Fact]
         public void UnzipThrough7za()
         {

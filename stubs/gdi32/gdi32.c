@@ -71,15 +71,21 @@ intptr_t GetDC(intptr_t hwnd)
     return (intptr_t)dc->graphics;
 }
 
+static void drop_clip(DC *dc)
+{
+    int (*delete_region)(void *) = gdip("GdipDeleteRegion");
+    if (dc->clip)
+        delete_region(dc->clip);
+    dc->clip = NULL;
+}
+
 int ReleaseDC(intptr_t hwnd, intptr_t hdc)
 {
     int (*delete_graphics)(void *) = gdip("GdipDeleteGraphics");
-    int (*delete_region)(void *) = gdip("GdipDeleteRegion");
     DC *dc = find(hdc);
     if (!dc)
         return 0;
-    if (dc->clip)
-        delete_region(dc->clip);
+    drop_clip(dc);
     delete_graphics(dc->graphics);
     XCloseDisplay(dc->display);
     pthread_mutex_lock(&lock);
@@ -91,13 +97,10 @@ int ReleaseDC(intptr_t hwnd, intptr_t hdc)
 int SelectClipRgn(intptr_t hdc, intptr_t hrgn)
 {
     int (*clone)(void *, void **) = gdip("GdipCloneRegion");
-    int (*delete_region)(void *) = gdip("GdipDeleteRegion");
     DC *dc = find(hdc);
     if (!dc)
         return 0;
-    if (dc->clip)
-        delete_region(dc->clip);
-    dc->clip = NULL;
+    drop_clip(dc);
     if (hrgn && clone((void *)hrgn, &dc->clip) != 0)
         dc->clip = NULL;
     return hrgn ? 2 /* SIMPLEREGION */ : 1;
