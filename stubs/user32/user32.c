@@ -76,23 +76,36 @@ static Window frame_of(Window w)
     return n == 1 ? p : 0;
 }
 
+/* The control's outer window: its frame where it has one. */
+static Window outer_of(Window w)
+{
+    Window frame = frame_of(w);
+    return frame ? frame : w;
+}
+
+/* Copies text (NULL: none) into buf as Windows does, cut to max - 1 characters; returns the
+ * length copied, or the whole length when there is no buffer. */
+static int copy_out(const char *text, char *buf, int max)
+{
+    int len = text ? (int)strlen(text) : 0;
+    if (buf && max > 0) {
+        len = len < max - 1 ? len : max - 1;
+        if (len)
+            memcpy(buf, text, len);
+        buf[len] = 0;
+    }
+    return len;
+}
+
 static int text_of(Window w, char *buf, int max)
 {
     char *name = NULL;
-    int len = 0;
-    if (w && !(XFetchName(dpy(), w, &name) && name) && frame_of(w))
-        XFetchName(dpy(), frame_of(w), &name);
-    if (name) {
-        len = (int)strlen(name);
-        if (buf && max > 0) {
-            len = len < max - 1 ? len : max - 1;
-            memcpy(buf, name, len);
-            buf[len] = 0;
-        }
+    int len;
+    if (w && !(XFetchName(dpy(), w, &name) && name))
+        XFetchName(dpy(), outer_of(w), &name);
+    len = copy_out(name, buf, max);
+    if (name)
         XFree(name);
-    } else if (buf && max > 0) {
-        buf[0] = 0;
-    }
     return len;
 }
 
@@ -114,27 +127,18 @@ int GetWindowText(Window hwnd, char *buf, int max)
 int GetClassName(Window hwnd, char *buf, int max)
 {
     XClassHint hint = { 0 };
-    Window w = frame_of(hwnd) ? frame_of(hwnd) : hwnd;
-    int len = 0;
-    if (buf && max > 0)
-        buf[0] = 0;
-    if (hwnd && (XGetClassHint(dpy(), hwnd, &hint) || XGetClassHint(dpy(), w, &hint))) {
-        len = (int)strlen(hint.res_class);
-        if (buf && max > 0) {
-            len = len < max - 1 ? len : max - 1;
-            memcpy(buf, hint.res_class, len);
-            buf[len] = 0;
-        }
-        XFree(hint.res_name);
-        XFree(hint.res_class);
-    }
+    int len;
+    if (!hwnd || !(XGetClassHint(dpy(), hwnd, &hint) || XGetClassHint(dpy(), outer_of(hwnd), &hint)))
+        return copy_out(NULL, buf, max);
+    len = copy_out(hint.res_class, buf, max);
+    XFree(hint.res_name);
+    XFree(hint.res_class);
     return len;
 }
 
 Window GetParent(Window hwnd)
 {
-    Window frame = frame_of(hwnd);
-    return parent_of(frame ? frame : hwnd);
+    return parent_of(outer_of(hwnd));
 }
 
 int GetWindowRect(Window hwnd, RECT *rect)
@@ -163,12 +167,13 @@ static struct { Window hwnd; int proc; } kept[MAX_PROCS];
 static int kept_count;
 static char *low_buffer;
 
-static int *kept_proc(Window hwnd)
+/* The window's kept procedure; with add, a new entry for a window that has none yet. */
+static int *kept_proc(Window hwnd, int add)
 {
     for (int i = 0; i < kept_count; i++)
         if (kept[i].hwnd == hwnd)
             return &kept[i].proc;
-    if (kept_count == MAX_PROCS)
+    if (!add || kept_count == MAX_PROCS)
         return NULL;
     kept[kept_count].hwnd = hwnd;
     kept[kept_count].proc = 1;
@@ -235,7 +240,7 @@ static intptr_t call_proc(int id, Window hwnd, int msg, intptr_t wParam, intptr_
 int SetWindowLongA(Window hwnd, int index, intptr_t value)
 {
     int *proc, old, id = 0;
-    if (index != GWL_WNDPROC || !(proc = kept_proc(hwnd)))
+    if (index != GWL_WNDPROC || !(proc = kept_proc(hwnd, 1)))
         return 0;
     if (value > 0 && value < proc_count) {
         id = (int)value;
@@ -256,7 +261,7 @@ int CallWindowProc(int windowProc, Window hwnd, int msg, int wParam, int lParam)
 
 intptr_t SendMessage(Window hwnd, int msg, intptr_t wParam, intptr_t lParam)
 {
-    int *proc = kept_proc(hwnd);
+    int *proc = kept_proc(hwnd, 0);
     int id = proc ? *proc : 1;
     if (id > 1 && msg == WM_COPYDATA)
         lParam = copy_low(lParam);
