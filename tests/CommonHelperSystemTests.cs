@@ -184,7 +184,7 @@ namespace Tests
             Assert.Equal("Tool.exe", Path.GetFileName(Assert.Single(ShortCutManager.GetAllShortCut(dir, new[] { "OTHER" })).FileTargetPath));
             Assert.Empty(ShortCutManager.GetAllShortCut(dir, new[] { "nothing" }));
 
-            Assert.True(ShortCutManager.DeleteDesktopShortCut(new ShortCutModel { Filepath = dir, Name = "Other" }));
+            Assert.True(ShortCutManager.DeleteDesktopShortCut(all.Single(m => m.Name == "Other")));
             Assert.False(File.Exists(Path.Combine(dir, "Other.lnk")));
             Assert.False(ShortCutManager.CreateShortCut(Path.Combine(dir, "missing"), "X", "/x"));
         }
@@ -198,7 +198,7 @@ namespace Tests
             Assert.True(ShortCutManager.CreateDesktopShortCut(name, "/opt/app/DrasaVia.exe"));
             var found = ShortCutManager.GetDesktopShortCut(new[] { name });
             Assert.Equal(Path.Combine(desktop, name + ".lnk"), Assert.Single(found).Filepath);
-            Assert.True(ShortCutManager.DeleteDesktopShortCut(new ShortCutModel { Filepath = desktop, Name = name }));
+            Assert.True(ShortCutManager.DeleteDesktopShortCut(found[0]));
             Assert.Empty(ShortCutManager.GetDesktopShortCut(new[] { name }));
         }
     }

@@ -83,6 +83,17 @@ namespace Tests
             Assert.Equal(parent.Bounds, byHandle.Bounds);
             Assert.Equal(IntPtr.Zero, Spy.GetParentWindowInfo(At(300, 200)).Handle);
 
+            // A control with a border is found, and measured whole, on its border too.
+            var box = new TextBox { BorderStyle = BorderStyle.Fixed3D, Location = new Point(200, 20), Size = new Size(200, 20) };
+            form.Controls.Add(box);
+            Pump(200);
+            foreach (var point in new[] { At(300, 140), At(350, 150) })
+            {
+                var info = Spy.GetCurrentWindowInfo(point);
+                Assert.Equal(box.Handle, info.Handle);
+                Assert.Equal(new Rectangle(300, 140, 200, 20), info.Bounds);
+            }
+
             // The control is found again at its point; once its parent's text changes it no
             // longer matches.
             Assert.Equal("Btn", Spy.GetText(control, parent));
@@ -132,38 +143,52 @@ namespace Tests
         [Fact]
         public void HighlightInvertsTheScreenAndRestoresIt()
         {
-            Color white = Pixel(300, 250);
-            Assert.Equal(Color.White.ToArgb(), white.ToArgb());
+            // The target covers part of the button, the SelectHandle window, whose pixels stay.
+            int white = Color.White.ToArgb();
+            int onButton = Pixel(170, 150).ToArgb();
             Color h = SystemColors.Highlight;
             int inverted = Color.FromArgb(255 ^ h.R, 255 ^ h.G, 255 ^ h.B).ToArgb();
+            Func<int> marker = () => Pixel(220, 200).ToArgb();
+            Action unchanged = () =>
+            {
+                Assert.Equal(onButton, Pixel(170, 150).ToArgb());
+                Assert.Equal(white, Pixel(260, 200).ToArgb());
+            };
 
-            var manager = new HighlightingManager { SelectionMode = true, SelectHandle = IntPtr.Zero };
-            manager.Target = new Rectangle(250, 200, 100, 100);
+            var manager = new HighlightingManager { SelectionMode = true, SelectHandle = button.Handle };
+            var target = new Rectangle(150, 140, 100, 100);
+            manager.Target = target;
             Pump(100);
-            Assert.Equal(inverted, Pixel(300, 250).ToArgb());
-            Assert.Equal(white.ToArgb(), Pixel(360, 250).ToArgb());
+            Assert.Equal(inverted, marker());
+            unchanged();
 
             // Suspended, a new target is dropped and the marker stays.
             manager.Suspend();
             manager.Target = new Rectangle(120, 250, 10, 10);
-            Assert.Equal(inverted, Pixel(300, 250).ToArgb());
+            Assert.Equal(inverted, marker());
             manager.Resume();
 
             manager.Target = Rectangle.Empty;
             Pump(100);
-            Assert.Equal(white.ToArgb(), Pixel(300, 250).ToArgb());
+            Assert.Equal(white, marker());
+            unchanged();
 
-            // Flashing: each tick draws again; once stopped, the marker stays until cleared.
+            // Flashing: each tick draws again; stopped, the marker stays; started again, it
+            // flashes on, and cleared while it is off, nothing is left.
             manager.SelectionMode = false;
-            manager.Target = new Rectangle(250, 200, 100, 100);
-            Assert.Equal(inverted, Pixel(300, 250).ToArgb());
-            Assert.True(PumpUntil(() => Pixel(300, 250).ToArgb() == white.ToArgb()));
-            Assert.True(PumpUntil(() => Pixel(300, 250).ToArgb() == inverted));
+            manager.Target = target;
+            Assert.Equal(inverted, marker());
+            Assert.True(PumpUntil(() => marker() == white));
+            Assert.True(PumpUntil(() => marker() == inverted));
             manager.IsContinueHight(false);
             Pump(700);
-            Assert.Equal(inverted, Pixel(300, 250).ToArgb());
+            Assert.Equal(inverted, marker());
+            manager.IsContinueHight(true);
+            Assert.True(PumpUntil(() => marker() == white));
             manager.Target = Rectangle.Empty;
-            Assert.Equal(white.ToArgb(), Pixel(300, 250).ToArgb());
+            Pump(700);
+            Assert.Equal(white, marker());
+            unchanged();
             manager.Dispose();
         }
 
@@ -183,6 +208,24 @@ namespace Tests
             Assert.True(tray.MyIcon.InIconRect(new Point(260, 160)));
             Assert.False(tray.MyIcon.InIconRect(new Point(261, 130)));
             Assert.False(tray.MyIcon.InIconRect(new Point(219, 130)));
+
+            // Over no window: zeros, and no X error printed.
+            Cursor.Position = new Point(900, 700);
+            Pump(200);
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                tray.GetIconInfo();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(IntPtr.Zero, tray.MyIcon.hWnd);
+            Assert.Equal(0, tray.MyIcon.Width + tray.MyIcon.Height);
+            Assert.Equal("", output.ToString());
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace CommonHelper
                 }
                 GdiHelper.DrawRegion(_CurrentTragetRegion, SelectHandle);
                 // flicTimes = 1 records that one draw is on screen. The timer then keeps redrawing
-                // every tick.
+                // every tick, counting each draw.
                 flicTimes = 1;
                 wndTimer.Enabled = true;
             }
@@ -147,9 +147,8 @@ namespace CommonHelper
 
         public void IsContinueHight(bool enbale)
         {
-            // This only stops the timer. The target is kept, and the next change of Target can
-            // start the timer again.
-            wndTimer.Enabled = false;
+            // Starts or stops the flashing; the target is kept either way.
+            wndTimer.Enabled = enbale;
             
         }
         /// <summary>
@@ -186,6 +185,8 @@ namespace CommonHelper
             if (_CurrentTragetRegion!=Rectangle.Empty)
             {
                 GdiHelper.DrawRegion(_CurrentTragetRegion, SelectHandle);
+                // Keeps flicTimes odd while a marker is on the screen.
+                flicTimes++;
             }
             else
 	        {

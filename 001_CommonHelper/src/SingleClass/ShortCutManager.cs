@@ -203,10 +203,8 @@ namespace CommonHelper.SingleClass
             string filePath = "";   
             try
             {
-                // Combines Filepath with Name plus ".lnk"; models from the search methods hold the
-                // full file path in Filepath, so this builds a path under it, not the shortcut
-                // itself.
-                filePath = Path.Combine(_path.Filepath, _path.Name + ".lnk");
+                // Models from the search methods hold the shortcut's own file path in Filepath.
+                filePath = _path.Filepath;
                 // A missing file still counts as success.
                 if (System.IO.File.Exists(filePath))
                 {
