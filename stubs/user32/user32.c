@@ -109,6 +109,19 @@ static int text_of(Window w, char *buf, int max)
     return len;
 }
 
+/* The control inside w when w is Mono's frame around it (a point on its border lands on the
+ * frame), else w. */
+static Window inner_of(Window w)
+{
+    Window root, parent, *children = NULL, inner = w;
+    unsigned int n = 0;
+    if (w && XQueryTree(dpy(), w, &root, &parent, &children, &n) && n == 1 && frame_of(children[0]) == w)
+        inner = children[0];
+    if (children)
+        XFree(children);
+    return inner;
+}
+
 Window WindowFromPoint(POINT pt)
 {
     Display *d = dpy();
@@ -116,7 +129,7 @@ Window WindowFromPoint(POINT pt)
     int x, y;
     while (XTranslateCoordinates(d, root, w, pt.x, pt.y, &x, &y, &child) && child)
         w = child;
-    return w == root ? 0 : w;
+    return w == root ? 0 : inner_of(w);
 }
 
 int GetWindowText(Window hwnd, char *buf, int max)
@@ -146,7 +159,7 @@ int GetWindowRect(Window hwnd, RECT *rect)
     XWindowAttributes a;
     Window child;
     int x, y;
-    if (!hwnd || !XGetWindowAttributes(dpy(), hwnd, &a))
+    if (!hwnd || !XGetWindowAttributes(dpy(), hwnd = outer_of(hwnd), &a))
         return 0;
     XTranslateCoordinates(dpy(), hwnd, DefaultRootWindow(dpy()), 0, 0, &x, &y, &child);
     rect->left = x;
@@ -196,7 +209,7 @@ static intptr_t DefaultProc(Window hwnd, int msg, intptr_t wParam, intptr_t lPar
         return text_of(hwnd, (char *)lParam, (int)wParam);
     case TB_GETBUTTONSIZE:
         /* Square buttons as high as the toolbar: height in both words. */
-        if (!XGetWindowAttributes(dpy(), hwnd, &a))
+        if (!hwnd || !XGetWindowAttributes(dpy(), hwnd, &a))
             return 0;
         return (a.height & 0xFFFF) | ((a.height & 0xFFFF) << 16);
     }
