@@ -320,6 +320,7 @@ namespace Tests
         [InlineData("1.1.1.256", false)]
         [InlineData("1.1.1", false)]
         [InlineData("1..1.1.1", true)]
+        [InlineData("192.168.abc.1", false)]
         [InlineData(" ", false)]
         public void IpAddressRules(string ip, bool valid)
         {

@@ -19,7 +19,7 @@ namespace Welbeno
             #region 初始化RSA公钥
 
             var rsaParams = ExtractRsaParamsFromPemPublicKey(_pemContent);
-            var rsa = new RSACryptoServiceProvider();
+            using var rsa = new RSACryptoServiceProvider();
             rsa.ImportParameters(rsaParams);
 
             #endregion
@@ -239,7 +239,8 @@ namespace Welbeno
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Md5Hex(string data)
         {
-            byte[] hashMd5 = new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(data));
+            using var md5 = new MD5CryptoServiceProvider();
+            byte[] hashMd5 = md5.ComputeHash(Encoding.UTF8.GetBytes(data));
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i < hashMd5.Length; i++)
             {
@@ -257,7 +258,8 @@ namespace Welbeno
             {
                 if (File.Exists(filePath))
                 {
-                    byte[] hash = SHA1.Create().ComputeHash(File.ReadAllBytes(filePath));
+                    using var sha1 = SHA1.Create();
+                    byte[] hash = sha1.ComputeHash(File.ReadAllBytes(filePath));
                     string text = "";
                     for (int i = 0; i < hash.Length; i++)
                     {

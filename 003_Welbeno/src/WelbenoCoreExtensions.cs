@@ -79,11 +79,12 @@ namespace Welbeno
             string[] strArray = str.Split(new string[1] { "." }, StringSplitOptions.RemoveEmptyEntries);
             if (strArray.Length != 4)
                 return false;
-            // A part that does not parse as an int becomes 0.
+            // A part that does not parse as an int becomes 0 in the first place and -1 in the
+            // others, so the range checks below reject it.
             int firstValue = strArray[0].ToInt(0);
-            int secondValue = strArray[1].ToInt(0);
-            int thirdValue = strArray[2].ToInt(0);
-            int forthValue = strArray[3].ToInt(0);
+            int secondValue = strArray[1].ToInt(-1);
+            int thirdValue = strArray[2].ToInt(-1);
+            int forthValue = strArray[3].ToInt(-1);
             // The first part must be 1 to 255, because 0 is rejected there. The other parts may be
             // 0 to 255.
             if (firstValue <= 0 || firstValue > 255)
