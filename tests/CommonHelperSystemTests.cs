@@ -54,8 +54,16 @@ namespace Tests
             Assert.Equal(mac == null ? "" : string.Join(":", mac.Select(b => b.ToString("X2"))), OSInfo.MacSerial);
             Assert.Equal("编号:0网卡型号:" + OSInfo.MacSerial + "; ", OSInfo.GetMacInfo);
 
-            var processes = OSInfo.GetProcessInfo();
-            Assert.Contains(processes, p => p.ProcessName == Process.GetCurrentProcess().ProcessName);
+            using (var sleeper = Process.Start("sleep", "30"))
+            {
+                Thread.Sleep(200);
+                var processes = OSInfo.GetProcessInfo();
+                sleeper.Kill();
+                Assert.Contains(processes, p => p.ProcessName == Process.GetCurrentProcess().ProcessName);
+                // Each process's file is its executable's path.
+                var sleep = processes.First(p => p.ProcessName == "sleep");
+                Assert.True(sleep.FileName.EndsWith("/sleep") && File.Exists(sleep.FileName), sleep.FileName);
+            }
         }
     }
 
@@ -208,11 +216,11 @@ namespace Tests
         [Fact]
         public void UnzipThrough7za()
         {
-            string zip = Path.Combine(dir, "a.zip");
+            string zip = Path.Combine(dir, "a b.zip");
             using (var archive = System.IO.Compression.ZipFile.Open(zip, System.IO.Compression.ZipArchiveMode.Create))
             using (var writer = new StreamWriter(archive.CreateEntry("sub/b.txt").Open()))
                 writer.Write("zipped");
-            string target = Path.Combine(dir, "out");
+            string target = Path.Combine(dir, "out x");
             Directory.CreateDirectory(target);
             File.WriteAllText(Path.Combine(target, "old.txt"), "old");
 
@@ -237,7 +245,7 @@ namespace Tests
         [InlineData("1.2.10", "1.2.9", true)]
         [InlineData("1.2.9", "1.2.10", false)]
         [InlineData("1.2", "1.2.5", false)]
-        [InlineData("1.2.5", "1.2", false)]
+        [InlineData("1.2.5", "1.2", true)]
         [InlineData("2.x", "1.9", true)]
         [InlineData("1.0", "1.0", false)]
         public void CompareVersion(string ver1, string ver2, bool newer)

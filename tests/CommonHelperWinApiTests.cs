@@ -42,7 +42,7 @@ namespace Tests
             form.Dispose();
         }
 
-        private static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             var end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end)
@@ -173,6 +173,11 @@ namespace Tests
             Assert.Equal(white, marker());
             unchanged();
 
+            // Changing the mode clears the steady marker.
+            manager.Target = target;
+            manager.SelectionMode = false;
+            Assert.Equal(white, marker());
+
             // Flashing: each tick draws again; stopped, the marker stays; started again, it
             // flashes on, and cleared while it is off, nothing is left.
             manager.SelectionMode = false;
@@ -189,6 +194,13 @@ namespace Tests
             Pump(700);
             Assert.Equal(white, marker());
             unchanged();
+
+            // Changed to selection mode while the flashing marker is off, nothing is drawn.
+            manager.Target = target;
+            Assert.True(PumpUntil(() => marker() == white));
+            manager.SelectionMode = true;
+            Pump(700);
+            Assert.Equal(white, marker());
             manager.Dispose();
         }
 

@@ -210,8 +210,14 @@ namespace CommonHelper
 
             IntPtr hdc = WinAPI.GetDC(IntPtr.Zero);
             // Clipping the screen DC to the region confines the inverting blit below to the
-            // region's pixels, and GetClipBox then gives the bounding box to fill.
-            WinAPI.SelectClipRgn(hdc, region.GetHrgn(Graphics.FromHdc(hdc)));
+            // region's pixels, and GetClipBox then gives the bounding box to fill. The DC keeps
+            // its own copy of the region, so the handle and the Graphics are released at once.
+            using (Graphics graphics = Graphics.FromHdc(hdc))
+            {
+                IntPtr hrgn = region.GetHrgn(graphics);
+                WinAPI.SelectClipRgn(hdc, hrgn);
+                region.ReleaseHrgn(hrgn);
+            }
 
             WinAPI.RECT clientRect = new WinAPI.RECT();
             WinAPI.GetClipBox(hdc, ref clientRect);

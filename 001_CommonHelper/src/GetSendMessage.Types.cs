@@ -5,7 +5,7 @@ namespace CommonHelper
     public partial class GetSendMessage
     {
         /// <summary>差し替えるウインドウプロシージャ</summary>
-        private delegate int NewProc(IntPtr hWnd, int msg, int wParam, int lParam);
+        private delegate IntPtr NewProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace CommonHelper
     public partial class GetSendMessage
     {
         /// <summary>元々の WndProc のポインタ</summary>
-        private readonly int oldProc;
+        private readonly IntPtr oldProc;
 
         /// <summary>対象のハンドル</summary>
         private readonly IntPtr handle;
@@ -48,18 +48,25 @@ namespace CommonHelper
         [DllImportAttribute("user32", EntryPoint = "ChangeWindowMessageFilter")]
         private static extern bool ChangeWindowMessageFilter(uint messageID, int action);
 
-        [DllImportAttribute("user32.dll", EntryPoint = "SetWindowLongA")]
-        private static extern int SetWindowLongPtr(IntPtr hWnd, int nIndex, NewProc newWndProc);
+        [DllImportAttribute("user32.dll", EntryPoint = "SetWindowLongPtrA")]
+        private static extern IntPtr SetWindowLongPtr(IntPtr hWnd, int nIndex, NewProc newWndProc);
 
         /// <param name="hWnd">指定のウインドウに関連付けられているインスタンスのハンドル</param>
         /// <param name="nIndex">設定する値の取得・再設定位置の、オフセット（大文字小文字が異なるので注意）</param>
         /// <param name="dwNewLong">設定する新しい値</param>
         /// <returns>置き換える前の値が返る、帰らない時は失敗</returns>
+        [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrA")]
+        private static extern IntPtr SetWindowLongPtr(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
+
+        // A 32-bit user32 has no SetWindowLongPtrA; there SetWindowLongA's value is pointer-sized.
+        [DllImportAttribute("user32.dll", EntryPoint = "SetWindowLongA")]
+        private static extern IntPtr SetWindowLong(IntPtr hWnd, int nIndex, NewProc newWndProc);
+
         [DllImport("user32.dll", EntryPoint = "SetWindowLongA")]
-        private static extern int SetWindowLongPtr(IntPtr hWnd, int nIndex, int dwNewLong);
+        private static extern IntPtr SetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
 
         [DllImport("user32.dll", EntryPoint = "CallWindowProc")]
-        private static extern int CallWindowProc(int windowProc, IntPtr hWnd, int msg, int wParam, int lParam);
+        private static extern IntPtr CallWindowProc(IntPtr windowProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
         /// <param name="hWnd">メッセージ送信先ウィンドウのハンドル</param>
         /// <param name="msg">送信メッセージ</param>
@@ -88,7 +95,7 @@ namespace CommonHelper
             this.newProc = new NewProc(this.WndProc);
             // The index -4 replaces the window procedure. The previous procedure returned here is
             // what every message is forwarded to, and what Stop puts back.
-            this.oldProc = SetWindowLongPtr(this.handle, -4, this.newProc);
+            this.oldProc = IntPtr.Size == 8 ? SetWindowLongPtr(this.handle, -4, this.newProc) : SetWindowLong(this.handle, -4, this.newProc);
         }
 
         /// <summary>
@@ -100,9 +107,12 @@ namespace CommonHelper
         {
             // The window procedure is restored only when a previous one was recorded and the
             // handle is non-zero.
-            if (this.oldProc != 0 && this.handle != IntPtr.Zero)
+            if (this.oldProc != IntPtr.Zero && this.handle != IntPtr.Zero)
             {
-                SetWindowLongPtr(this.handle, -4, this.oldProc);
+                if (IntPtr.Size == 8)
+                    SetWindowLongPtr(this.handle, -4, this.oldProc);
+                else
+                    SetWindowLong(this.handle, -4, this.oldProc);
             }
 
             if (Environment.OSVersion.Version.Major > 5)
@@ -156,18 +166,18 @@ namespace CommonHelper
         /// 差し替えたウインドウプロシージャ。WM_COPYDATA を受け取ると GetMessage イベントを発生させる。
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private int WndProc(IntPtr hWnd, int msg, int wParam, int lParam)
+        private IntPtr WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
         {
             if (msg == 0x4A)
             {
                 // For WM_COPYDATA, lParam points to the sender's COPYDATASTRUCT. The string is
                 // marshalled as ANSI, to match how SendMessage below encodes it.
-                COPYDATASTRUCT cs = (COPYDATASTRUCT)Marshal.PtrToStructure(new IntPtr(lParam), typeof(COPYDATASTRUCT));
+                COPYDATASTRUCT cs = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                 if (this.getMessage != null)
                 {
                     // The sender's wParam is handed on unchanged as the message source.
                     // SendMessage below always sends 1280.
-                    this.getMessage(new GetMessageEventArgs(wParam, cs.lpData));
+                    this.getMessage(new GetMessageEventArgs(wParam.ToInt32(), cs.lpData));
                 }
             }
 

@@ -102,10 +102,10 @@ namespace CommonHelper
             {
                 if (_SelectionMode != value)
                 {
-                    _SelectionMode = value;
-                    // Changing mode clears the current marker, so a rectangle drawn under the old
-                    // mode isn't handled by the new one.
+                    // Changing mode clears the current marker under the old mode, which knows
+                    // whether it is on the screen, so the new mode starts with nothing drawn.
                     Target = Rectangle.Empty;
+                    _SelectionMode = value;
                 } 
             }
         }

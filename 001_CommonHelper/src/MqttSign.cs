@@ -63,7 +63,7 @@ namespace CommonHelper {
       var encoding_default = new UTF8Encoding();
       byte[] data = encoding_default.GetBytes(plainText);
       byte[] keys = encoding_default.GetBytes(key);
-      var hmac = new HMACSHA256(keys);
+      using var hmac = new HMACSHA256(keys);
       byte[] bytes = hmac.ComputeHash(data);
       string enHexStr = System.BitConverter.ToString(bytes);
       // Result is uppercase hex with dashes removed, 64 characters for a 32-byte hash, not Base64.

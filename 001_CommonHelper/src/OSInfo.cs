@@ -134,10 +134,11 @@ namespace CommonHelper
         /// </summary>
         public static float GetMemoryOccupy()
         {
-            var current = Process.GetCurrentProcess();
+            using var current = Process.GetCurrentProcess();
             // The counter instance is found by process name; when several processes share that
             // name, the counter may belong to a different instance. The result is in MB.
-            return new PerformanceCounter("Process", "Working Set - Private", current.ProcessName).NextValue() / 1024 / 1024;
+            using var counter = new PerformanceCounter("Process", "Working Set - Private", current.ProcessName);
+            return counter.NextValue() / 1024 / 1024;
         }
 
         /// <summary>
@@ -433,9 +434,9 @@ namespace CommonHelper
         {
             List<M_ProcessInfo> m_ProcessInfos = new List<M_ProcessInfo>();
 
-            // Every non-null property value of every Win32_ProcessStartup instance is collected
-            // and each one is turned into a FileInfo below.
-            List<string> list = _wmiGetInfo(string.Format("select * from Win32_ProcessStartup", new object[]
+            // The executable path of every Win32_Process instance that has one is collected and
+            // each one is turned into a FileInfo below.
+            List<string> list = _wmiGetInfo(string.Format("select ExecutablePath from Win32_Process", new object[]
                     {
 
                     }));

@@ -260,7 +260,7 @@ namespace CommonHelper
 				bool result = true;
 				// OpenSubKey returns null if the Run key is missing. The resulting exception is
 				// caught and reported as false.
-				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", writable: true);
+				using RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", writable: true);
 				object value = registryKey.GetValue("XPSViewer");
 				if (value == null)
 				{
@@ -286,7 +286,6 @@ namespace CommonHelper
 				if (!result)
 				{
 					registryKey.SetValue("XPSViewer", "\"" + path + "\"");
-					registryKey.Dispose();
 				}
 				return result;
 			}
@@ -347,7 +346,7 @@ namespace CommonHelper
 				RegistryKey registryKey2 = Registry.LocalMachine.OpenSubKey(_machineRunKeyPath, writable: true);
 				if (registryKey2 != null)
 				{
-					registryKey2.DeleteSubKeyTree("XPSViewer", throwOnMissingSubKey: false);
+					registryKey2.DeleteValue("XPSViewer", throwOnMissingValue: false);
 					registryKey2.Dispose();
 					flag2 = true;
 				}

@@ -31,11 +31,11 @@ namespace CommonHelper
             string path = Path.Combine(GlobalParams.GlobalMemory.AppStartPath, "7za.exe");
             if (!checkDirExist(UnzipPath))
                 Directory.CreateDirectory(UnzipPath);
-            Process p = null;
+            using Process p = new Process();
             // "x" extracts with full paths, "-aoa" overwrites existing files without prompting,
-            // and "-o" takes the output folder with no space before it.
-            string arg = @"x " + pathzipFile + " -aoa -o" + UnzipPath;
-            p = new Process();
+            // and "-o" takes the output folder with no space before it; both paths are quoted,
+            // so a space in them stays part of the path.
+            string arg = "x \"" + pathzipFile + "\" -aoa -o\"" + UnzipPath + "\"";
             ProcessStartInfo info = new ProcessStartInfo();
             info.FileName = path;
             info.Arguments = arg;

@@ -26,7 +26,8 @@ namespace System.Management
 
         public ManagementObjectSearcher(string queryString)
         {
-            // "select * from Win32_X": the class is the word after "from".
+            // "select * from Win32_X": the class is the word after "from"; each class holds only the
+            // properties that OSInfo reads, whatever the select list names.
             string[] words = queryString.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             int from = Array.FindIndex(words, w => string.Equals(w, "from", StringComparison.OrdinalIgnoreCase));
             className = words[from + 1];
@@ -249,6 +250,12 @@ namespace System.Management
                             .Set("MacAddress", mac.Length == 0 || mac.All(b => b == 0) ? null : string.Join(":", mac.Select(b => b.ToString("X2")))));
                     }
                     break;
+                case "win32_process":
+                    foreach (string pid in Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(n => n.All(char.IsDigit)))
+                    {
+                        list.Add(new ManagementObject().Set("ExecutablePath", ReadLink("/proc/" + pid + "/exe")));
+                    }
+                    break;
                 case "win32_baseboard":
                     list.Add(new ManagementObject().Set("SerialNumber", Read("/sys/class/dmi/id/board_serial")));
                     break;
@@ -266,6 +273,17 @@ namespace System.Management
             {
                 return null;
             }
+        }
+
+        [Runtime.InteropServices.DllImport("libc", SetLastError = true)]
+        private static extern int readlink(string path, byte[] buffer, int size);
+
+        // The target of a symbolic link, or null where it cannot be read (a kernel thread's exe).
+        private static string ReadLink(string path)
+        {
+            var buffer = new byte[4096];
+            int length = readlink(path, buffer, buffer.Length);
+            return length <= 0 ? null : Text.Encoding.UTF8.GetString(buffer, 0, length);
         }
 
         private static List<KeyValuePair<string, string>> ReadPairs(string path, char separator)

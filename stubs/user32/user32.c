@@ -17,7 +17,6 @@
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
-#include <sys/mman.h>
 
 #define WM_GETTEXT 0x000D
 #define WM_GETTEXTLENGTH 0x000E
@@ -28,7 +27,7 @@
 typedef struct { int x, y; } POINT;
 typedef struct { int left, top, right, bottom; } RECT;
 typedef struct { intptr_t dwData; int cbData; char *lpData; } COPYDATASTRUCT;
-typedef int (*WNDPROC)(intptr_t hwnd, int msg, int wParam, int lParam);
+typedef intptr_t (*WNDPROC)(Window hwnd, int msg, intptr_t wParam, intptr_t lParam);
 
 static Display *display;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
@@ -171,25 +170,23 @@ int GetWindowRect(Window hwnd, RECT *rect)
 
 /* ---- window procedures ---- */
 
-/* Procedures are handed out as small ids, since callers keep them in an int. Id 1 is the
- * window's own procedure: DefaultProc below. */
-#define MAX_PROCS 256
-static WNDPROC procs[MAX_PROCS];
-static int proc_count = 2;
-static struct { Window hwnd; int proc; } kept[MAX_PROCS];
+/* A window's own procedure is DefaultProc below; SetWindowLongPtrA keeps a new one per window. */
+#define MAX_WINDOWS 256
+static struct { Window hwnd; WNDPROC proc; } kept[MAX_WINDOWS];
 static int kept_count;
-static char *low_buffer;
+
+static intptr_t DefaultProc(Window hwnd, int msg, intptr_t wParam, intptr_t lParam);
 
 /* The window's kept procedure; with add, a new entry for a window that has none yet. */
-static int *kept_proc(Window hwnd, int add)
+static WNDPROC *kept_proc(Window hwnd, int add)
 {
     for (int i = 0; i < kept_count; i++)
         if (kept[i].hwnd == hwnd)
             return &kept[i].proc;
-    if (!add || kept_count == MAX_PROCS)
+    if (!add || kept_count == MAX_WINDOWS)
         return NULL;
     kept[kept_count].hwnd = hwnd;
-    kept[kept_count].proc = 1;
+    kept[kept_count].proc = DefaultProc;
     return &kept[kept_count++].proc;
 }
 
@@ -216,69 +213,25 @@ static intptr_t DefaultProc(Window hwnd, int msg, intptr_t wParam, intptr_t lPar
     return 0;
 }
 
-/* The data of WM_COPYDATA copied where a 32-bit lParam can point to it, as Windows copies it
- * for the receiving window. */
-static intptr_t copy_low(intptr_t lParam)
+intptr_t SetWindowLongPtrA(Window hwnd, int index, intptr_t value)
 {
-    COPYDATASTRUCT *src = (COPYDATASTRUCT *)lParam, *dst;
-    size_t len = src->lpData ? strlen(src->lpData) + 1 : 0;
-    if (!low_buffer) {
-        for (uintptr_t hint = 0x10000000; hint < 0x70000000 && !low_buffer; hint += 0x01000000) {
-            void *p = mmap((void *)hint, 1 << 20, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_FIXED_NOREPLACE, -1, 0);
-            if (p != MAP_FAILED)
-                low_buffer = p;
-        }
-        if (!low_buffer)
-            return 0;
-    }
-    if (len > (1 << 20) - sizeof(COPYDATASTRUCT))
-        len = (1 << 20) - sizeof(COPYDATASTRUCT);
-    dst = (COPYDATASTRUCT *)low_buffer;
-    *dst = *src;
-    dst->lpData = src->lpData ? low_buffer + sizeof(COPYDATASTRUCT) : NULL;
-    if (len) {
-        memcpy(dst->lpData, src->lpData, len);
-        dst->lpData[len - 1] = 0;
-    }
-    return (intptr_t)dst;
-}
-
-static intptr_t call_proc(int id, Window hwnd, int msg, intptr_t wParam, intptr_t lParam)
-{
-    if (id <= 1 || id >= proc_count)
-        return DefaultProc(hwnd, msg, wParam, lParam);
-    return procs[id](hwnd, msg, (int)wParam, (int)lParam);
-}
-
-int SetWindowLongA(Window hwnd, int index, intptr_t value)
-{
-    int *proc, old, id = 0;
-    if (index != GWL_WNDPROC || !(proc = kept_proc(hwnd, 1)))
+    WNDPROC *proc, old;
+    if (index != GWL_WNDPROC || !value || !(proc = kept_proc(hwnd, 1)))
         return 0;
-    if (value > 0 && value < proc_count) {
-        id = (int)value;
-    } else if (value && proc_count < MAX_PROCS) {
-        procs[proc_count] = (WNDPROC)value;
-        id = proc_count++;
-    }
     old = *proc;
-    if (id)
-        *proc = id;
-    return old;
+    *proc = (WNDPROC)value;
+    return (intptr_t)old;
 }
 
-int CallWindowProc(int windowProc, Window hwnd, int msg, int wParam, int lParam)
+intptr_t CallWindowProc(intptr_t windowProc, Window hwnd, int msg, intptr_t wParam, intptr_t lParam)
 {
-    return (int)call_proc(windowProc, hwnd, msg, wParam, (intptr_t)lParam);
+    return (windowProc ? (WNDPROC)windowProc : DefaultProc)(hwnd, msg, wParam, lParam);
 }
 
 intptr_t SendMessage(Window hwnd, int msg, intptr_t wParam, intptr_t lParam)
 {
-    int *proc = kept_proc(hwnd, 0);
-    int id = proc ? *proc : 1;
-    if (id > 1 && msg == WM_COPYDATA)
-        lParam = copy_low(lParam);
-    return call_proc(id, hwnd, msg, wParam, lParam);
+    WNDPROC *proc = kept_proc(hwnd, 0);
+    return (proc ? *proc : DefaultProc)(hwnd, msg, wParam, lParam);
 }
 
 int ChangeWindowMessageFilter(unsigned int message, int action)

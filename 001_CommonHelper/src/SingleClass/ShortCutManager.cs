@@ -164,9 +164,8 @@ namespace CommonHelper.SingleClass
                 {
                     IWshRuntimeLibrary.IWshShortcut shortcut = (IWshRuntimeLibrary.IWshShortcut)new IWshRuntimeLibrary.WshShellClass().CreateShortcut(filePath);
                     shortcut.TargetPath = targetPath;
-                    // Working directory is this process's current directory, not the target's
-                    // folder.
-                    shortcut.WorkingDirectory = System.Environment.CurrentDirectory;
+                    // Working directory is the target's folder, so it finds its files beside it.
+                    shortcut.WorkingDirectory = Path.GetDirectoryName(targetPath);
                     shortcut.WindowStyle = 1;
                     shortcut.Description = shortName;
                     shortcut.Arguments = "";//调用程序的参数，该设置和调用的外部文件无关，而只是用户在运行快捷方式时给外部程序发送的参数

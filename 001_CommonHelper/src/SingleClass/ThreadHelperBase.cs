@@ -47,7 +47,7 @@ namespace CommonHelper.SingleClass
         }
 
         protected bool IsBackground;
-        protected ThreadPriority Priority;
+        protected ThreadPriority Priority = ThreadPriority.Normal;
 
         protected virtual void StartTop(int index)
         {

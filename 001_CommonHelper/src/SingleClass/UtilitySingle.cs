@@ -42,18 +42,18 @@ namespace CommonHelper.SingleClass
                 string[] nowVerLst = ver1.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                 string[] proVerLst = ver2.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 
-                for (int i = 0; i < proVerLst.Length; i++)
+                for (int i = 0; i < Math.Max(proVerLst.Length, nowVerLst.Length); i++)
                 {
-                    // Extra parts in either string are ignored, so "1.2" and "1.2.5" compare as
-                    // equal and give false.
-                    if (i >= nowVerLst.Length)
-                        continue;
+                    // A part missing from either string counts as 0, so "1.2.5" is newer than
+                    // "1.2", and "1.2.0" equals "1.2".
+                    string proPart = i < proVerLst.Length ? proVerLst[i] : null;
+                    string nowPart = i < nowVerLst.Length ? nowVerLst[i] : null;
 
                     // A non-numeric part counts as 0, so "1.x" compares like "1.0".
-                    if (ToInt(proVerLst[i], 0) > ToInt(nowVerLst[i], 0))
+                    if (ToInt(proPart, 0) > ToInt(nowPart, 0))
                         break;
 
-                    if (ToInt(proVerLst[i], 0) < ToInt(nowVerLst[i], 0))
+                    if (ToInt(proPart, 0) < ToInt(nowPart, 0))
                     {
                         ret = true;
                         break;
@@ -135,7 +135,7 @@ namespace CommonHelper.SingleClass
                 try
                 {
                     //取得exe中记录的程序集名称
-                    if (string.Equals("IxbeTor.NyxShield", System.Reflection.Assembly.LoadFile(item).GetName().Name, StringComparison.CurrentCultureIgnoreCase))
+                    if (string.Equals("IxbeTor.NyxShield", System.Reflection.AssemblyName.GetAssemblyName(item).Name, StringComparison.CurrentCultureIgnoreCase))
                     {
                         ret = true;
                         filePathWelbenoChajian = item;
