@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+using DrasaVia;
 using Xunit;
 
 namespace Tests
@@ -143,6 +145,49 @@ namespace Tests
             Assert.False(File.Exists(old));
             Assert.True(File.Exists(recent));
             Assert.Contains("主窗体句柄参数异常", TodayLog());
+        }
+    }
+
+    /// <summary>DrasaVia's helpers, called in this process.</summary>
+    public class DrasaViaHelperTests : TempFolderTest
+    {
+        [Fact]
+        public void LogEntriesWrittenAtOnceAreAllKept()
+        {
+            LogFileHelper.AppStartPath = dir;
+            try
+            {
+                var writers = Enumerable.Range(0, 4).Select(n => new Thread(() =>
+                {
+                    for (int i = 0; i < 50; i++)
+                        LogFileHelper.WriteLog("entry " + n + "-" + i);
+                })).ToList();
+                writers.ForEach(t => t.Start());
+                writers.ForEach(t => t.Join());
+                string log = Path.Combine(dir, "ScanCodeLogFile", DateTime.Now.ToString("yyyy-MM-dd") + ".txt");
+                Assert.Equal(200, File.ReadAllLines(log).Length);
+            }
+            finally
+            {
+                LogFileHelper.AppStartPath = "";
+            }
+        }
+
+        [Fact]
+        public void ReleaseKeyTypesEachCharacter()
+        {
+            using (var form = new Form { StartPosition = FormStartPosition.Manual, Location = new System.Drawing.Point(600, 400), Size = new System.Drawing.Size(200, 60) })
+            {
+                var box = new TextBox { Dock = DockStyle.Fill };
+                form.Controls.Add(box);
+                form.Show();
+                box.Focus();
+                Cursor.Position = new System.Drawing.Point(650, 420);
+                CommonHelperWinApiTests.Pump(300);
+                SmallHelper.ReleaseKey("aB!z");
+                CommonHelperWinApiTests.Pump(300);
+                Assert.Equal("aB!z", box.Text);
+            }
         }
     }
 }

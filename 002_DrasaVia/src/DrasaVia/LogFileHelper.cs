@@ -81,33 +81,38 @@ namespace DrasaVia
                 string nowTime = now.ToString("yyyy-MM-dd");
                 string FileName = string.Format("{0}.txt", nowTime);
                 string path = Path.Combine(root, FileName); //获取log文件路径
-                try
+                // One writer at a time: a second open of the file while it is being written
+                // would fail on its share lock and lose the entry.
+                lock (objLock)
                 {
-                    FileStream fs = null;
-                    if (File.Exists(path))
+                    try
                     {
-                        fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
-                    }
-                    else
-                    {
-                        fs = new FileStream(path, FileMode.CreateNew, FileAccess.Write);
-                    }
+                        FileStream fs = null;
+                        if (File.Exists(path))
+                        {
+                            fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
+                        }
+                        else
+                        {
+                            fs = new FileStream(path, FileMode.CreateNew, FileAccess.Write);
+                        }
 
-                    // Disposing the writer also closes fs, so the later Close does nothing
-                    // further.
-                    using (StreamWriter sw = new StreamWriter(fs, Encoding.GetEncoding("utf-8")))
-                    {
-                        // Both open modes start at position 0, so seeking to the end makes each
-                        // entry append instead of overwriting the file's start.
-                        sw.BaseStream.Seek(0, SeekOrigin.End);
-                        sw.Write(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-                        sw.WriteLine("-----------------------------------  " + content);
+                        // Disposing the writer also closes fs, so the later Close does nothing
+                        // further.
+                        using (StreamWriter sw = new StreamWriter(fs, Encoding.GetEncoding("utf-8")))
+                        {
+                            // Both open modes start at position 0, so seeking to the end makes each
+                            // entry append instead of overwriting the file's start.
+                            sw.BaseStream.Seek(0, SeekOrigin.End);
+                            sw.Write(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                            sw.WriteLine("-----------------------------------  " + content);
+                        }
+                        fs.Close();
                     }
-                    fs.Close();
-                }
-                catch (Exception)
-                {
+                    catch (Exception)
+                    {
 
+                    }
                 }
             }
             catch

@@ -54,12 +54,18 @@ namespace DrasaVia
         /// <param name="_key"></param>
         public static void ReleaseKey(string _key)
         {
-            // Each char is cast to a byte, so only its low 8 bits reach keybd_event as the virtual
-            // key code.
+            // VkKeyScan gives the virtual key that types each char in its low byte and the Shift
+            // state in bit 0x100; Shift (0x10) is held around the key where the char needs it.
             for (int i = 0; i < _key.Length; i++)
             {
                 string key = _key;
-                ReleaseKey((int)key[i]);
+                int vk = (int)Dll_Camera.VkKeyScan(key[i]);
+                bool shift = (vk & 0x100) != 0;
+                if (shift)
+                    keybd_event(0x10, 0, 0, 0);
+                ReleaseKey(vk & 0xFF);
+                if (shift)
+                    keybd_event(0x10, 0, 0x2, 0);
             }
         }
 
