@@ -173,7 +173,7 @@ namespace CommonHelper
             // 描画と消去の対で同じ画素を反転するため、最初からウィンドウの範囲を除外しておく。
             WinAPI.RECT windowRect;
             WinAPI.GetWindowRect(handle, out windowRect);
-            Region region = new Region(rct);
+            using Region region = new Region(rct);
             region.Exclude(new Rectangle(windowRect.Left, windowRect.Top, windowRect.Width, windowRect.Height));
             DrawRegion(region, handle);
         }
