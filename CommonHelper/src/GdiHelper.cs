@@ -3,7 +3,6 @@ namespace CommonHelper
     using System;
     using System.Drawing;
     using System.Drawing.Drawing2D;
-    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// 通常のGdiHelper
@@ -47,7 +46,6 @@ namespace CommonHelper
         /// <summary>ハイライトに使用されるブラシを表します。</summary>
         public static IntPtr HighlightBrush
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 // highlightBrush の初期化
@@ -65,7 +63,6 @@ namespace CommonHelper
         /// <summary>点線型のペンを表します。</summary>
         public static Pen DashedPen
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (dashedPen == null)
@@ -83,7 +80,6 @@ namespace CommonHelper
         /// <summary>「MS UI Gothic, 8.25pt, style=Bold」のフォントを表します。</summary>
         public static Font BoldFont
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (boldFont == null)
@@ -97,7 +93,6 @@ namespace CommonHelper
         /// <summary>「MS UI Gothic, 8.25pt, style=Underline」のフォントを表します。</summary>
         public static Font UnderlineFont
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (underlineFont == null)
@@ -111,7 +106,6 @@ namespace CommonHelper
         /// <summary>中央に置くためのフォーマットです。</summary>
         public static StringFormat CenterFormat
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (centerFormat == null)
@@ -135,7 +129,6 @@ namespace CommonHelper
         /// <param name="rect">境界線をどの長方形で描くか指定する。</param>
         /// <param name="thickness">線の太さを指定する。</param>
         /// <returns>作成した領域。</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Region CreateRectangleRegion(Rectangle rect, int thickness)
         {
             Region region = new Region(rect);
@@ -167,7 +160,6 @@ namespace CommonHelper
         /// </summary>
         /// <param name="rct">但し、この矩形で指定された範囲に限定される。</param>
         /// <param name="handle">領域が属するウィンドウを指定する。</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DrawRegion(Rectangle rct, IntPtr handle)
         {
             // 描画と消去の対で同じ画素を反転するため、最初からウィンドウの範囲を除外しておく。
@@ -183,7 +175,6 @@ namespace CommonHelper
         /// </summary>
         /// <param name="region">どの領域を描くか指定する。</param>
         /// <param name="handle">領域が属するウィンドウを指定する。</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DrawRegion(Region region, IntPtr handle)
         {
             if (region == null)
@@ -243,7 +234,6 @@ namespace CommonHelper
         /// <summary>
         /// ハンドルを初期化するのに使われます、
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static GdiHelper()
         {
             GdiHelper.highlightBrush = IntPtr.Zero;

@@ -2,7 +2,6 @@ namespace CommonHelper
 {
     using System;
     using System.Globalization;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Text;
 
@@ -79,7 +78,6 @@ namespace CommonHelper
         /// GetSendMessage クラスの新しいインスタンスを初期化する。
         /// </summary>
         /// <param name="handle">監視したいウインドウのハンドルを指定する</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public GetSendMessage(IntPtr handle)
         {
             if (Environment.OSVersion.Version.Major > 5)
@@ -102,7 +100,6 @@ namespace CommonHelper
         /// 監視を終了し、元のウインドウプロシージャに戻す。
         /// </summary>
         /// <filterpriority>2</filterpriority>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Stop()
         {
             // The window procedure is restored only when a previous one was recorded and the
@@ -124,7 +121,6 @@ namespace CommonHelper
 
         public event Action<GetMessageEventArgs> GetMessage
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
                 Action<GetMessageEventArgs> current = this.getMessage;
@@ -144,7 +140,6 @@ namespace CommonHelper
                 while (current != previous);
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
                 Action<GetMessageEventArgs> current = this.getMessage;
@@ -165,7 +160,6 @@ namespace CommonHelper
         /// <summary>
         /// 差し替えたウインドウプロシージャ。WM_COPYDATA を受け取ると GetMessage イベントを発生させる。
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private IntPtr WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
         {
             if (msg == 0x4A)
@@ -192,7 +186,6 @@ namespace CommonHelper
         /// <param name="ptr">メッセージを送信するウインドウのハンドルを指定する</param>
         /// <param name="format">送信するフォーマット文字列</param>
         /// <param name="args">送信する引数</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendMessage(IntPtr ptr, string format, params object[] args)
         {
             this.SendMessage(ptr, string.Format(CultureInfo.InvariantCulture, format, args));
@@ -203,7 +196,6 @@ namespace CommonHelper
         /// </summary>
         /// <param name="ptr">メッセージを送信するウインドウのハンドルを指定する</param>
         /// <param name="mess">送信する値</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendMessage(IntPtr ptr, string mess)
         {
             COPYDATASTRUCT cs = new COPYDATASTRUCT();

@@ -49,7 +49,6 @@ namespace CommonHelper
         /// <summary>
         ///     获取显示器数量
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetScreenCount()
         {
             // The projection and Count give the same value as the length of Screen.AllScreens.
@@ -321,7 +320,6 @@ namespace CommonHelper
         /// <summary>
         ///     获取硬盘id
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string DiskSerial()
         {
             string currentDiskSerial = null;
@@ -490,7 +488,6 @@ namespace CommonHelper
         /// <summary>
         ///     Wmi获取信息
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static List<string> _wmiGetInfo(object o)
         {
             List<string> results = new List<string>();

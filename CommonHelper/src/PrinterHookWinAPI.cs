@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
@@ -49,7 +48,6 @@ namespace CommonHelper
         /// Strips our custom "\x1b" escape codes out of the buffer, converting them into single bytes.
         /// These are our hard coded parameters we want to send directly to the printer and not print.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<byte> Unescape(List<byte> dat)
         {
             // The list passed in is edited in place and also returned, so callers holding it see
@@ -91,7 +89,6 @@ namespace CommonHelper
         /// Strips our custom "\x1b" escape codes out of the buffer, converting them into single bytes.
         /// These are our hard coded parameters we want to send directly to the printer and not print.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] Unescape(byte[] dat)
         {
             List<byte> bytes = new List<byte>();
@@ -102,7 +99,6 @@ namespace CommonHelper
         /// <summary>
         /// This function allows us to directly send a range of a buffer to a printer.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool RawPrint(string printer, List<byte> buf, int offset, int count)
         {
             // An empty printer name yields false before the range is read, so an invalid range is
@@ -121,7 +117,6 @@ namespace CommonHelper
         /// This function allows us to directly send a string to a printer...
         /// This is the full api, allow one to send all of the bytes in one shot.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool RawPrint(string printer, byte[] buf)
         {
             byte[] unescaped;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using CommonHelper.SingleClass;
 using GlobalParams;
 using LogHelper;
@@ -20,7 +19,6 @@ namespace CommonHelper
 		private static string _machineRunKeyPath;
 
 		private static string _startupShortcutPath;
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void KillAll(List<string> listProcess)
 		{
 			foreach (string item in listProcess)
@@ -55,7 +53,6 @@ namespace CommonHelper
 				}
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void KillPID(int _pid)
 		{
 			try
@@ -81,7 +78,6 @@ namespace CommonHelper
 			{
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void ExcuteCMD(string command, bool waitExit = false)
 		{
 			try
@@ -110,7 +106,6 @@ namespace CommonHelper
 			{
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool ProcessIsExist(string processName)
 		{
 			try
@@ -148,7 +143,6 @@ namespace CommonHelper
 				return false;
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void StartProcess(string path, string runas = "", bool createNoWindow = true)
 		{
 			try
@@ -182,7 +176,6 @@ namespace CommonHelper
 			{
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void StartProcessWaitForExit(string path, string runas = "")
 		{
 			try
@@ -211,7 +204,6 @@ namespace CommonHelper
 				Log.Error("StartProcessWaitExit 함수 오류 [" + path + "]", ex);
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool CheckAutoRunAndSet(string path)
 		{
 			try
@@ -295,7 +287,6 @@ namespace CommonHelper
 				return false;
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool SetAutoRun(string path)
 		{
 			try
@@ -314,7 +305,6 @@ namespace CommonHelper
 				return false;
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool DisableAutoRun()
 		{
 			bool flag = false;
@@ -359,7 +349,6 @@ namespace CommonHelper
 			// registry steps. It is true if either of them succeeds.
 			return flag | flag2;
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static ProcessHelper()
 		{
 			ProcessHelper._machineRunKeyPath = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";

@@ -3,7 +3,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using M_Model.Model;
-using System.Runtime.CompilerServices;
 
 namespace CommonHelper
 {
@@ -22,12 +21,10 @@ namespace CommonHelper
             private WinAPI.POINT _Point;
             public string Class
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return _Class;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     _Class = value;
@@ -35,12 +32,10 @@ namespace CommonHelper
             }
             public IntPtr Handle
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return _Handle;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     _Handle = value;
@@ -48,12 +43,10 @@ namespace CommonHelper
             }
             public string Text
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return _Text;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     _Text = value;
@@ -61,12 +54,10 @@ namespace CommonHelper
             }
             public Rectangle Bounds
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return _Bounds;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     _Bounds = value;
@@ -74,22 +65,18 @@ namespace CommonHelper
             }
             public WinAPI.POINT Point
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return _Point;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     _Point = value;
                 }
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public WindowInfo()
             {
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public WindowInfo(string className, IntPtr handle, string text, Rectangle bounds, WinAPI.POINT _Point)
             {
                 Class = className;
@@ -99,7 +86,6 @@ namespace CommonHelper
                 Point = _Point;
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static WindowInfo GetCurrentWindowInfo(WinAPI.POINT _POINT)
         {
             IntPtr intPtr = WinAPI.WindowFromPoint(_POINT);
@@ -113,7 +99,6 @@ namespace CommonHelper
             Rectangle bounds = GetBounds(intPtr);
             return new WindowInfo(className, intPtr, text, bounds, _POINT);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static WindowInfo GetParentWindowInfo(WinAPI.POINT _POINT)
         {
             // With no parent the result keeps empty strings, a zero handle and an empty rectangle,
@@ -137,7 +122,6 @@ namespace CommonHelper
         /// position, and its parent's class, position and text, still match the stored snapshot.
         /// Any mismatch gives an empty string.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetText(WindowInfo _control, WindowInfo _controlParent)
         {
             // The control is found again at its stored point, so the result depends on what is on
@@ -170,7 +154,6 @@ namespace CommonHelper
             }
             return "";
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static WindowInfo GetWindowInfo(IntPtr _handle)
         {
             // The point stored is the cursor position at the moment of the call, not a point
@@ -189,14 +172,12 @@ namespace CommonHelper
             Rectangle bounds = GetBounds(_handle);
             return new WindowInfo(className, _handle, text, bounds, lpPoint);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetText(IntPtr o)
         {
             // When the flag equals 1 the raw text is tried first. Otherwise GetWindowText is tried
             // first.
             return GetText(o, GlobalStatic.Ins.FormReginzeMoneyExt == 1);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetText(IntPtr o, bool _isParents)
         {
             string result;
@@ -220,12 +201,10 @@ namespace CommonHelper
             }
             return result;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetClassName(IntPtr hWnd)
         {
             return WinAPI.GetClassName(hWnd);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static Rectangle GetBounds(IntPtr o)
         {
             var RECT = default(WinAPI.RECT);

@@ -4,7 +4,6 @@ using System.Text;
 using System.Security.Cryptography;
 using System.IO;
 using LogHelper;
-using System.Runtime.CompilerServices;
 
 namespace Welbeno
 {
@@ -13,7 +12,6 @@ namespace Welbeno
     /// </summary>
     public class EncryptHelper
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] RSAEncry(string str, string _pemContent)
         {
             #region 初始化RSA公钥
@@ -29,7 +27,6 @@ namespace Welbeno
             return bs;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] RSAEntryFromByte(string str, byte[] bs)
         {
             string _pemContent = Encoding.UTF8.GetString(bs);
@@ -37,7 +34,6 @@ namespace Welbeno
             return RSAEncry(str, _pemContent);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static RSAParameters ExtractRsaParamsFromPemPublicKey(string pemContent)
         {
             RSAParameters rsaParams = default(RSAParameters);
@@ -60,7 +56,6 @@ namespace Welbeno
             return rsaParams;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static int ReadLength(byte[] data, ref int index)
         {
             int length = data[index];
@@ -84,7 +79,6 @@ namespace Welbeno
         }
 
         //需要using System.Linq;
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static byte[] ReadIntegerBytes(byte[] data, ref int index)
         {
             ByteRange range = new ByteRange();
@@ -116,7 +110,6 @@ namespace Welbeno
             return bytes;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static byte[] DecodePemContent(string pemContent)
         {
             string label = GetResourceText(442);
@@ -141,7 +134,6 @@ namespace Welbeno
         /// <param name="key">密钥</param>
         /// <param name="LogHttpPostRaw">是否在 log 中输出最终明文</param>
         /// <returns></returns>        
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string AESDecrypt(string str, string key, bool LogHttpPostRaw = false)
         {
             byte[] keyArray = null, toEncryptArray = null;
@@ -194,7 +186,6 @@ namespace Welbeno
         /// </summary>
         /// <param name="str">要加密的字符串</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string AESEncrypt(string str, string key)
         {
             byte[] keyArray = null, toEncryptArray = null;
@@ -236,7 +227,6 @@ namespace Welbeno
         /// </summary>
         /// <param name="data">加密字符</param>
         /// <returns>加密后字符</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Md5Hex(string data)
         {
             using var md5 = new MD5CryptoServiceProvider();
@@ -250,7 +240,6 @@ namespace Welbeno
             return builder.ToString();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetFileMD5(string filePath)
         {
             string result;
@@ -281,7 +270,6 @@ namespace Welbeno
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetResourceText(int id)
         {
             return (string)StringResources.ResourceStrings.KSJlZehap(id);
@@ -292,7 +280,6 @@ namespace Welbeno
             public int StartIndex;
             public int EndIndex;
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             internal bool IsInRange(byte key, int index)
             {
                 return index >= StartIndex & index <= EndIndex;

@@ -7,7 +7,6 @@ namespace Welbeno
 {
     public class PublicHelper
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetRandomChar(int lengthCount)
         {
             //lengthCount 为获取字符串的长度

@@ -6,7 +6,6 @@ namespace Welbeno
 {
     public static class WelbenoCoreExtensions
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double ToDouble(this object obj, double _default = double.MinValue)
         {
             double result;
@@ -19,7 +18,6 @@ namespace Welbeno
                 return result;
             return _default;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static decimal ToDecimal(this object obj, decimal _default = 0)
         {
             decimal result;
@@ -29,7 +27,6 @@ namespace Welbeno
                 return result;
             return _default;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int ToInt(this object obj, int _default = 0)
         {
             int result;
@@ -39,37 +36,31 @@ namespace Welbeno
                 return result;
             return _default;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ToStringNew(this object obj)
         {
             // This returns an empty string for null so callers can switch or compare without a
             // null check.
             return obj == null ? "" : obj.ToString();
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ToDateFormat(this DateTime dt)
         {
             return dt.ToString("yyyy-MM-dd");
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ToDateTimeFormat(this DateTime dt)
         {
             return dt.ToString("yyyy-MM-dd HH:mm:ss");
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static DateTime GetStartTime(this DateTime dt)
         {
             // The time is set to midnight and the Kind is not copied, so the result is always
             // Unspecified.
             return new DateTime(dt.Year, dt.Month, dt.Day, 0, 0, 0);
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static DateTime GetEndTime(this DateTime dt)
         {
             // The result ends at 23:59:59 with zero milliseconds, and the Kind is not copied.
             return new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool CheckIPValidate(this string str)
         {
             if (string.IsNullOrWhiteSpace(str))
@@ -97,7 +88,6 @@ namespace Welbeno
                 return false;
             return true;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ByteToString(this byte[] bsArray)
         {
             string str = "";
@@ -110,7 +100,6 @@ namespace Welbeno
             }
             return str;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static byte[] StructToBytes(this object structObj)
         {
             // The argument must be a value that Marshal.SizeOf accepts. The byte count is the
@@ -131,7 +120,6 @@ namespace Welbeno
                 Marshal.FreeHGlobal(ptr);
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static object BytesToStruct(this byte[] bytes, Type strcutType)
         {
             // The copy length comes from the marshalled size of the type, not from the array
@@ -149,7 +137,6 @@ namespace Welbeno
                 Marshal.FreeHGlobal(ptr);
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Color? ToColor(this string _str)
         {
             if (string.IsNullOrWhiteSpace(_str))
@@ -175,7 +162,6 @@ namespace Welbeno
             }
             return new Color?();
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Point ToPoint(this string value)
         {
             // The point is Empty (0,0) unless the text splits on "/" into exactly two parts. A
@@ -188,7 +174,6 @@ namespace Welbeno
             point.Y = strArray[1].ToInt(0);
             return point;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Rectangle ToRectangle(this string value)
         {
             // The rectangle is Empty unless the text has exactly four "/"-separated parts, in the
@@ -203,7 +188,6 @@ namespace Welbeno
             rectangle.Height = strArray[3].ToInt(0);
             return rectangle;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ToPosTypeName(this object value)
         {
             string str;
