@@ -179,9 +179,8 @@ namespace DrasaVia
                     // terminator, not UTF-16 characters, so it can differ from the string's Length
                     // for non-ASCII text.
                     newData.cbData = Encoding.Default.GetBytes(tbxScanRst).Length + 1;
-                    // 0x004A is WM_COPYDATA; SendMessage blocks until the window at MainHandle has
-                    // processed the copy.
-                    SmallHelper.SendMessage(this.MainHandle, 0x004A, 0, ref newData);
+                    // SendMessage blocks until the window at MainHandle has processed the copy.
+                    SmallHelper.SendMessage(this.MainHandle, SmallHelper.WM_COPYDATA, 0, ref newData);
                 }
             }
             catch (Exception)

@@ -38,7 +38,7 @@ namespace DrasaVia
             try
             {
                 // 计算根文件夹路径
-                string root = Path.Combine(AppStartPath, $"ScanCodeLogFile");
+                string root = Path.Combine(AppStartPath, "ScanCodeLogFile");
                 if (!Directory.Exists(root))
                 {
                     Directory.CreateDirectory(root);

@@ -58,8 +58,7 @@ namespace DrasaVia
             // state in bit 0x100; Shift (0x10) is held around the key where the char needs it.
             for (int i = 0; i < _key.Length; i++)
             {
-                string key = _key;
-                int vk = (int)Dll_Camera.VkKeyScan(key[i]);
+                int vk = (int)Dll_Camera.VkKeyScan(_key[i]);
                 bool shift = (vk & 0x100) != 0;
                 if (shift)
                     keybd_event(0x10, 0, 0, 0);
