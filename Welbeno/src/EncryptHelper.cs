@@ -105,7 +105,7 @@ namespace Welbeno
                 range.StartIndex = index;
             }
 
-            byte[] bytes = data.Where(new Func<byte, int, bool>(range.IsInRange)).ToArray();
+            byte[] bytes = data.Where(range.IsInRange).ToArray();
             index = range.EndIndex + 1;
             return bytes;
         }

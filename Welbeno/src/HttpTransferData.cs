@@ -205,7 +205,7 @@ namespace Welbeno
             {
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CheckValidationResult);
                 FileInfo fileInfo = new FileInfo(savePath);
-                DirectoryInfo directoryInfo = (DirectoryInfo)fileInfo.Directory;
+                DirectoryInfo directoryInfo = fileInfo.Directory;
                 if (!(directoryInfo.Exists))
                 {
                     directoryInfo.Create();             //创建文件目录
@@ -276,17 +276,17 @@ namespace Welbeno
             try
             {
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CheckValidationResult);
-                HttpWebRequest  uRLrequest = (HttpWebRequest)WebRequest.Create(url);
-                uRLrequest.Method = "POST";
-                uRLrequest.KeepAlive = false;
-                uRLrequest.ContentType = "application/json";
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+                request.Method = "POST";
+                request.KeepAlive = false;
+                request.ContentType = "application/json";
                 // Timeout limits stream reads and writes. The connection timeout keeps the
                 // HttpWebRequest default.
-                uRLrequest.ReadWriteTimeout = Timeout;
+                request.ReadWriteTimeout = Timeout;
 
                 if (!string.IsNullOrWhiteSpace(proxyUrlPort))
                 {
-                    uRLrequest.Proxy = new WebProxy(proxyUrlPort);
+                    request.Proxy = new WebProxy(proxyUrlPort);
                 }
 
                 if (dcHeader != null)
@@ -295,11 +295,11 @@ namespace Welbeno
                     {
                         // Headers.Add throws for restricted headers such as Content-Type. The
                         // exception is caught below and results in an empty string.
-                        uRLrequest.Headers.Add(item.Key, item.Value);
+                        request.Headers.Add(item.Key, item.Value);
                     }
                 }
 
-                using (Stream stream = uRLrequest.GetRequestStream())
+                using (Stream stream = request.GetRequestStream())
                 {
                     // The body is encoded as UTF-8. A null data makes GetBytes throw, which ends
                     // in the catch and returns "".
@@ -308,7 +308,7 @@ namespace Welbeno
                     stream.Flush();
                     // The response is read while the request stream is still open, so the body
                     // must be fully written before GetResponse.
-                    using (HttpWebResponse response =  (HttpWebResponse)uRLrequest.GetResponse())
+                    using (HttpWebResponse response =  (HttpWebResponse)request.GetResponse())
                     {
                         using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                         {

@@ -14,27 +14,27 @@ namespace Welbeno
             string resultStr = "";
 
             //小写a-z  97   z  122
-            int c = 97;
-            while ((c <= 122))
+            int lower = 97;
+            while ((lower <= 122))
             {
-                charList.Add((char)c);
-                c += 1;
+                charList.Add((char)lower);
+                lower += 1;
             }
 
             //大写A-Z 65   Z   90
-            int A = 65;
-            while (A <= 90)
+            int upper = 65;
+            while (upper <= 90)
             {
-                charList.Add((char)A);
-                A += 1;
+                charList.Add((char)upper);
+                upper += 1;
             }
 
             // Digits 0-9, codes 48 to 57.
-            int AO = 48;
-            while (AO <= 57)
+            int digit = 48;
+            while (digit <= 57)
             {
-                charList.Add((char)AO);
-                AO += 1;
+                charList.Add((char)digit);
+                digit += 1;
             }
 
             using (System.Security.Cryptography.RNGCryptoServiceProvider rd = new System.Security.Cryptography.RNGCryptoServiceProvider())

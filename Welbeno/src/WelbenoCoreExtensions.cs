@@ -140,7 +140,7 @@ namespace Welbeno
         public static Color? ToColor(this string _str)
         {
             if (string.IsNullOrWhiteSpace(_str))
-                return new Color?();
+                return null;
             // Slash, backslash and comma are all accepted as separators, so "10/20/30", "10\20\30"
             // and "10,20,30" give the same colour. Any count of parts other than three returns
             // null.
@@ -158,9 +158,9 @@ namespace Welbeno
                 int index = 0;
                 for (int length = strArray.Length; index < length; ++index)
                     numArray[index] = (byte)strArray[index].ToInt(0);
-                return new Color?(Color.FromArgb(numArray[0], numArray[1], numArray[2]));
+                return Color.FromArgb(numArray[0], numArray[1], numArray[2]);
             }
-            return new Color?();
+            return null;
         }
         public static Point ToPoint(this string value)
         {
