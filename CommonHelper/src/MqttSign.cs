@@ -67,8 +67,7 @@ namespace CommonHelper {
       byte[] bytes = hmac.ComputeHash(data);
       string enHexStr = System.BitConverter.ToString(bytes);
       // Result is uppercase hex with dashes removed, 64 characters for a 32-byte hash, not Base64.
-      string enBase64 = enHexStr.Replace("-", "");
-      return enBase64;
+      return enHexStr.Replace("-", "");
 
     }
   }

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using CommonHelper;
@@ -47,11 +46,9 @@ namespace CommonHelper
       /// </summary>
       public void GetIconInfo()
         {
-            var pt = new Point();
-            pt = Cursor.Position;
+            var pt = Cursor.Position;
             MyIcon.hWnd = WinAPI.WindowFromPoint(pt);
-            int v;
-            v = NotifyIconRectangle.SendMessage(MyIcon.hWnd, (int)WinAPI.MSG.TB_GETBUTTONSIZE, IntPtr.Zero, IntPtr.Zero);
+            int v = NotifyIconRectangle.SendMessage(MyIcon.hWnd, (int)WinAPI.MSG.TB_GETBUTTONSIZE, IntPtr.Zero, IntPtr.Zero);
 
             //宽高位
             MyIcon.Width = v & 65535;

@@ -90,7 +90,7 @@ namespace CommonHelper
                         var mo = (ManagementObject)o;
                         // When several operating system instances are returned, only the last one
                         // is kept.
-                        osInfo = Welbeno.WelbenoCoreExtensions.ToStringNew(mo["OSArchitecture"]) + " " + Welbeno.WelbenoCoreExtensions.ToStringNew(mo["Caption"]) + " " + Welbeno.WelbenoCoreExtensions.ToStringNew(mo["BuildNumber"]);
+                        osInfo = mo["OSArchitecture"].ToStringNew() + " " + mo["Caption"].ToStringNew() + " " + mo["BuildNumber"].ToStringNew();
                     }
                 }
             }
@@ -267,8 +267,7 @@ namespace CommonHelper
                         string pro = propertyData.Name;
                         // Properties that are null or blank are skipped, so only filled-in fields
                         // appear in the text.
-                        var tmpMemPro = wmi[pro] == null ? "" : wmi[pro].ToString();
-                        mePro = tmpMemPro;
+                        mePro = wmi[pro] == null ? "" : wmi[pro].ToString();
                         if (string.IsNullOrWhiteSpace(mePro))
                             continue;
                         // Lines are joined with CRLF, with no separator before the first one;
@@ -292,7 +291,6 @@ namespace CommonHelper
         /// </summary>
         public static string GetCpuSerial()
         {
-            string currentCpuSerial = null;
             string cpu = "";
             try
             {
@@ -303,8 +301,7 @@ namespace CommonHelper
                     cpu = managementObject.Properties["ProcessorId"].Value.ToString();
                     if (!string.IsNullOrWhiteSpace(cpu))
                     {
-                        currentCpuSerial = cpu;
-                        return currentCpuSerial;
+                        return cpu;
                     }
                 }
             }
@@ -322,7 +319,6 @@ namespace CommonHelper
         /// </summary>
         public static string DiskSerial()
         {
-            string currentDiskSerial = null;
             string diskSerial = "";
             try
             {
@@ -332,8 +328,7 @@ namespace CommonHelper
                     diskSerial = managementObject.Properties["SerialNumber"].Value.ToString();
                     if (!string.IsNullOrWhiteSpace(diskSerial))
                     {
-                        currentDiskSerial = diskSerial;
-                        return currentDiskSerial;
+                        return diskSerial;
                     }
                 }
             }
@@ -402,18 +397,16 @@ namespace CommonHelper
         /// </summary>
         public static string MotherBoardSerial()
         {
-            string result = null;
-            string result2 = "";
+            string serial = "";
             try
             {
                 foreach (ManagementObject managementObject in new ManagementClass("Win32_BaseBoard").GetInstances())
                 {
                     // A null serial ends the search through the catch, and the last value read,
                     // possibly blank, is returned.
-                    result2 = managementObject.Properties["SerialNumber"].Value.ToString();
-                    if (!string.IsNullOrWhiteSpace(result2))
+                    serial = managementObject.Properties["SerialNumber"].Value.ToString();
+                    if (!string.IsNullOrWhiteSpace(serial))
                     {
-                        result = result2;
                         break;
                     }
                 }
@@ -422,7 +415,7 @@ namespace CommonHelper
             {
                 LogHelper.Log.Fatal("获取主板失败", exception);
             }
-            return result2;
+            return serial;
         }
 
         /// <summary>
@@ -434,16 +427,13 @@ namespace CommonHelper
 
             // The executable path of every Win32_Process instance that has one is collected and
             // each one is turned into a FileInfo below.
-            List<string> list = _wmiGetInfo(string.Format("select ExecutablePath from Win32_Process", new object[]
-                    {
-
-                    }));
-            List<FileInfo> list2 = new List<FileInfo>();
-            foreach (string operationExecutablePath in list)
+            List<string> paths = _wmiGetInfo("select ExecutablePath from Win32_Process");
+            List<FileInfo> files = new List<FileInfo>();
+            foreach (string operationExecutablePath in paths)
             {
                 // FileInfo throws on strings that are not valid paths, and nothing here catches
                 // it, so one such value ends the whole call.
-                list2.Add(new FileInfo(operationExecutablePath));
+                files.Add(new FileInfo(operationExecutablePath));
             }
             Process[] processes = Process.GetProcesses();
             for (int i = 0; i < processes.Length; i++)
@@ -454,15 +444,13 @@ namespace CommonHelper
                     // The file name is matched to the process name by dropping the extension, e.g.
                     // "notepad.exe" becomes "notepad"; only the first match is used when several
                     // share that name.
-                    List<FileInfo> list3 = list2.Where(x => (x.Name.Substring(0, (x.Name.Length - x.Extension.Length)) == _itemProcess.ProcessName)).ToList();
-                    if (list3.Count > 0)
+                    List<FileInfo> matches = files.Where(x => (x.Name.Substring(0, (x.Name.Length - x.Extension.Length)) == _itemProcess.ProcessName)).ToList();
+                    if (matches.Count > 0)
                     {
-                        list3.Count.ToString();
-                        string fullName = list3[0].FullName;
                         m_ProcessInfos.Add(new M_ProcessInfo
                         {
                             ProcessName = _itemProcess.ProcessName,
-                            FileName = fullName
+                            FileName = matches[0].FullName
                         });
                     }
                     else
@@ -488,15 +476,15 @@ namespace CommonHelper
         /// <summary>
         ///     Wmi获取信息
         /// </summary>
-        private static List<string> _wmiGetInfo(object o)
+        private static List<string> _wmiGetInfo(string query)
         {
             List<string> results = new List<string>();
 
-            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher((string)o))
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
             {
                 foreach (ManagementBaseObject result in searcher.Get())
                 {
-                    foreach (PropertyData data in ((ManagementObject)result).Properties)
+                    foreach (PropertyData data in result.Properties)
                     {
                         if (data.Value != null)
                         {

@@ -120,7 +120,7 @@ namespace CommonHelper
         public static bool RawPrint(string printer, byte[] buf)
         {
             byte[] unescaped;
-            IntPtr hPrinter = new IntPtr(0);
+            IntPtr hPrinter = IntPtr.Zero;
             // pOutputFile stays null, so output goes to the printer's port rather than to a file.
             DOCINFOA di = new DOCINFOA();
             bool success = false;

@@ -117,20 +117,20 @@ namespace CommonHelper
 				{
 					processName = processName.Substring(0, processName.Length - 4);
 				}
-				string text = processName + ".exe";
+				string exeName = processName + ".exe";
 				Process[] processes = Process.GetProcesses();
 				for (int i = 0; i < processes.Length; i++)
 				{
-					string text2 = processes[i].ProcessName.ToLower();
-					if (text2.EndsWith(".exe"))
+					string name = processes[i].ProcessName.ToLower();
+					if (name.EndsWith(".exe"))
 					{
-						text2 = text2.Substring(0, text2.Length - 4);
+						name = name.Substring(0, name.Length - 4);
 					}
-					if (text2 == processName)
+					if (name == processName)
 					{
 						return true;
 					}
-					if (text2 == text)
+					if (name == exeName)
 					{
 						return true;
 					}
@@ -211,10 +211,10 @@ namespace CommonHelper
 				// An XPSViewer.exe in the parent of the app start folder wins over any revision
 				// folder. Only without it are the revision subfolders searched.
 				DirectoryInfo parent = Directory.GetParent(GlobalMemory.AppStartPath);
-				string path2 = Path.Combine(parent.FullName, "XPSViewer.exe");
-				if (File.Exists(path2))
+				string viewerPath = Path.Combine(parent.FullName, "XPSViewer.exe");
+				if (File.Exists(viewerPath))
 				{
-					path = path2;
+					path = viewerPath;
 				}
 				else
 				{
@@ -227,9 +227,9 @@ namespace CommonHelper
 						{
 							if (UtilitySingle.CompareVersion(revisionList[j], revisionList[i]))
 							{
-								string text = revisionList[i];
+								string swap = revisionList[i];
 								revisionList[i] = revisionList[j];
-								revisionList[j] = text;
+								revisionList[j] = swap;
 							}
 						}
 					}
@@ -260,14 +260,14 @@ namespace CommonHelper
 				}
 				else
 				{
-					string text2 = value.ToString();
-					if (string.IsNullOrWhiteSpace(text2))
+					string stored = value.ToString();
+					if (string.IsNullOrWhiteSpace(stored))
 					{
 						result = false;
 					}
 					// The stored value must equal the path wrapped in double quotes, exactly as
 					// written below. Any other spelling counts as a mismatch and is rewritten.
-					if (text2 != "\"" + path + "\"")
+					if (stored != "\"" + path + "\"")
 					{
 						result = false;
 					}
@@ -292,8 +292,8 @@ namespace CommonHelper
 			try
 			{
 				DirectoryInfo parent = Directory.GetParent(GlobalMemory.AppStartPath);
-				string path2 = Path.Combine(parent.FullName, "XPSViewer.exe");
-				path = ((!File.Exists(path2)) ? path : path2);
+				string viewerPath = Path.Combine(parent.FullName, "XPSViewer.exe");
+				path = ((!File.Exists(viewerPath)) ? path : viewerPath);
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", writable: true);
 				registryKey.SetValue("XPSViewer", "\"" + path + "\"");
 				registryKey.Dispose();
@@ -307,23 +307,23 @@ namespace CommonHelper
 		}
 		public static bool DisableAutoRun()
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool removedFromUser = false;
+			bool removedFromMachine = false;
 			try
 			{
 				File.Delete(_startupShortcutPath);
-				flag = false;
+				removedFromUser = false;
 			}
 			catch
 			{
-				flag = false;
+				removedFromUser = false;
 			}
 			try
 			{
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", writable: true);
 				registryKey.DeleteValue("XPSViewer", throwOnMissingValue: false);
 				registryKey.Dispose();
-				flag = true;
+				removedFromUser = true;
 			}
 			catch (Exception ex)
 			{
@@ -338,16 +338,16 @@ namespace CommonHelper
 				{
 					registryKey2.DeleteValue("XPSViewer", throwOnMissingValue: false);
 					registryKey2.Dispose();
-					flag2 = true;
+					removedFromMachine = true;
 				}
 			}
 			catch (Exception ex2)
 			{
 				Log.Fatal("DisableAutoRun 함수오류", ex2);
 			}
-			// The first block always leaves flag false, so the result reflects only the two
-			// registry steps. It is true if either of them succeeds.
-			return flag | flag2;
+			// The first block always leaves removedFromUser false, so the result reflects only the
+			// two registry steps. It is true if either of them succeeds.
+			return removedFromUser | removedFromMachine;
 		}
 		static ProcessHelper()
 		{

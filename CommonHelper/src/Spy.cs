@@ -88,16 +88,16 @@ namespace CommonHelper
         }
         public static WindowInfo GetCurrentWindowInfo(WinAPI.POINT _POINT)
         {
-            IntPtr intPtr = WinAPI.WindowFromPoint(_POINT);
-            string text = WinAPI.GetWindowTextRaw(intPtr);
+            IntPtr hWnd = WinAPI.WindowFromPoint(_POINT);
+            string text = WinAPI.GetWindowTextRaw(hWnd);
             // Whitespace-only raw text also falls back to the flag-driven lookup.
             if (string.IsNullOrWhiteSpace(text))
             {
-                text = GetText(intPtr);
+                text = GetText(hWnd);
             }
-            string className = GetClassName(intPtr);
-            Rectangle bounds = GetBounds(intPtr);
-            return new WindowInfo(className, intPtr, text, bounds, _POINT);
+            string className = GetClassName(hWnd);
+            Rectangle bounds = GetBounds(hWnd);
+            return new WindowInfo(className, hWnd, text, bounds, _POINT);
         }
         public static WindowInfo GetParentWindowInfo(WinAPI.POINT _POINT)
         {
@@ -172,31 +172,31 @@ namespace CommonHelper
             Rectangle bounds = GetBounds(_handle);
             return new WindowInfo(className, _handle, text, bounds, lpPoint);
         }
-        private static string GetText(IntPtr o)
+        private static string GetText(IntPtr hWnd)
         {
             // When the flag equals 1 the raw text is tried first. Otherwise GetWindowText is tried
             // first.
-            return GetText(o, GlobalStatic.Ins.FormReginzeMoneyExt == 1);
+            return GetText(hWnd, GlobalStatic.Ins.FormReginzeMoneyExt == 1);
         }
-        private static string GetText(IntPtr o, bool _isParents)
+        private static string GetText(IntPtr hWnd, bool _isParents)
         {
             string result;
             // Each branch falls back to the other call only on a null or empty result, so
             // whitespace text is kept as is.
             if (_isParents)
             {
-                result = WinAPI.GetWindowTextRaw(o);
+                result = WinAPI.GetWindowTextRaw(hWnd);
                 if (string.IsNullOrEmpty(result))
                 {
-                    result = WinAPI.GetWindowText(o);
+                    result = WinAPI.GetWindowText(hWnd);
                 }
             }
             else
             {
-                result = WinAPI.GetWindowText(o);
+                result = WinAPI.GetWindowText(hWnd);
                 if (string.IsNullOrEmpty(result))
                 {
-                    result = WinAPI.GetWindowTextRaw(o);
+                    result = WinAPI.GetWindowTextRaw(hWnd);
                 }
             }
             return result;
@@ -205,10 +205,10 @@ namespace CommonHelper
         {
             return WinAPI.GetClassName(hWnd);
         }
-        private static Rectangle GetBounds(IntPtr o)
+        private static Rectangle GetBounds(IntPtr hWnd)
         {
-            var RECT = default(WinAPI.RECT);
-            WinAPI.GetWindowRect(o, out RECT);
+            var rect = default(WinAPI.RECT);
+            WinAPI.GetWindowRect(hWnd, out rect);
             // Stays at 96, giving a scale of 1, if the Graphics cannot be created or read. The
             // empty catch swallows that failure.
             float dpi = 96f;
@@ -225,7 +225,7 @@ namespace CommonHelper
                 {
                     if (graphics != null)
                     {
-                        ((IDisposable)graphics).Dispose();
+                        graphics.Dispose();
                     }
                 }
             }
@@ -235,8 +235,8 @@ namespace CommonHelper
             // Scale is the primary screen's horizontal DPI over the 96 baseline. For example, at
             // 144 DPI the scale is 1.5 and a rectangle at (100, 40) sized 200x30 becomes (150, 60)
             // sized 300x45. The same factor is applied to the vertical values.
-            float scale = Convert.ToSingle(dpi) / 96f;
-            return new Rectangle(Convert.ToInt32(RECT.Left * scale), Convert.ToInt32(RECT.Top * scale), Convert.ToInt32(RECT.Width * scale), Convert.ToInt32(RECT.Height * scale));
+            float scale = dpi / 96f;
+            return new Rectangle(Convert.ToInt32(rect.Left * scale), Convert.ToInt32(rect.Top * scale), Convert.ToInt32(rect.Width * scale), Convert.ToInt32(rect.Height * scale));
         }
     }
 }

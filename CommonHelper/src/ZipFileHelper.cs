@@ -68,7 +68,6 @@ namespace CommonHelper
 
         static void ProcessExited(object o, EventArgs p)
         {
-            p.ToString();
         }
 
         #region 文件检验部分
@@ -77,18 +76,18 @@ namespace CommonHelper
         /// </summary>
         /// <param name="pathzipFile"></param>
         /// <returns></returns>
-        static bool checkFileExist(object pathzipFile)
+        static bool checkFileExist(string pathzipFile)
         {
-            return File.Exists(pathzipFile as string);
+            return File.Exists(pathzipFile);
         }
         /// <summary>
         /// 检验文件夹是否存在
         /// </summary>
         /// <param name="UnzipPath"></param>
         /// <returns></returns>
-        static bool checkDirExist(object UnzipPath)
+        static bool checkDirExist(string UnzipPath)
         {
-            return Directory.Exists(UnzipPath as string);
+            return Directory.Exists(UnzipPath);
         }
         #endregion
     }

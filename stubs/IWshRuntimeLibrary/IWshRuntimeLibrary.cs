@@ -6,14 +6,8 @@ using System.IO;
 
 namespace IWshRuntimeLibrary
 {
-    public interface IWshShell3
-    {
-        object CreateShortcut(string PathLink);
-    }
-
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         string WorkingDirectory { get; set; }
         int WindowStyle { get; set; }
@@ -22,7 +16,7 @@ namespace IWshRuntimeLibrary
         void Save();
     }
 
-    public class WshShellClass : IWshShell3
+    public class WshShellClass
     {
         public object CreateShortcut(string PathLink)
         {

@@ -66,24 +66,24 @@ namespace CommonHelper.SingleClass
         /// <summary>
         /// Scans the root and at most two levels of subfolders; deeper folders are never read.
         /// </summary>
-        private static List<ShortCutModel> GetAllShortCutFromStartmenu(object o, string[] p = null)
+        private static List<ShortCutModel> GetAllShortCutFromStartmenu(string path, string[] parsms = null)
         {
-            List<ShortCutModel> r = GetAllShortCut((string)o, p);
-            DirectoryInfo aq = new DirectoryInfo((string)o);
-            foreach (DirectoryInfo am in aq.GetDirectories())
+            List<ShortCutModel> lstShortCuts = GetAllShortCut(path, parsms);
+            DirectoryInfo root = new DirectoryInfo(path);
+            foreach (DirectoryInfo dir in root.GetDirectories())
             {
                 // On major version 5 or lower every subfolder is scanned; above that, any
                 // subfolder whose full path contains "启动" is skipped along with its children.
-                if (Environment.OSVersion.Version.Major <= 5 || !am.FullName.Contains("启动"))
+                if (Environment.OSVersion.Version.Major <= 5 || !dir.FullName.Contains("启动"))
                 {
-                    r.AddRange(GetAllShortCut(am.FullName, p));
-                    foreach (DirectoryInfo ap in am.GetDirectories())
+                    lstShortCuts.AddRange(GetAllShortCut(dir.FullName, parsms));
+                    foreach (DirectoryInfo subDir in dir.GetDirectories())
                     {
-                        r.AddRange(GetAllShortCut(ap.FullName, p));
+                        lstShortCuts.AddRange(GetAllShortCut(subDir.FullName, parsms));
                     }
                 }
             }
-            return r;
+            return lstShortCuts;
         }
 
         /// <summary>
@@ -105,29 +105,28 @@ namespace CommonHelper.SingleClass
             return lstShortCuts;
         }
 
-        private static void HandleShortCutFile(object o, object p, List<ShortCutModel> r)
+        private static void HandleShortCutFile(string file, string[] parsms, List<ShortCutModel> lstShortCuts)
         {
-            ShortCutModel _temp = new ShortCutModel { Name = Path.GetFileNameWithoutExtension((string)o), Filepath = (string)o };
+            ShortCutModel shortCut = new ShortCutModel { Name = Path.GetFileNameWithoutExtension(file), Filepath = file };
             // CreateShortcut on an existing path loads that file, so TargetPath reflects the
             // stored shortcut.
-            IWshRuntimeLibrary.IWshShortcut myShortcut = (IWshRuntimeLibrary.IWshShortcut)((IWshShell3)new WshShellClass()).CreateShortcut((string)o);
-            _temp.FileTargetPath = myShortcut.TargetPath;
-            string text = myShortcut.FullName;
+            IWshRuntimeLibrary.IWshShortcut myShortcut = (IWshRuntimeLibrary.IWshShortcut)new WshShellClass().CreateShortcut(file);
+            shortCut.FileTargetPath = myShortcut.TargetPath;
             // A null or empty filter accepts every shortcut; otherwise a case-insensitive
             // substring match on name, file path or target by any one entry is enough.
-            if (p != null && ((Array)p).Length != 0 && (from x in (IEnumerable<string>)p
-                where _temp.Name.ToUpper().Contains((string)x.ToUpper()) || _temp.Filepath.ToUpper().Contains((string)x.ToUpper()) || _temp.FileTargetPath.ToUpper().Contains((string)x.ToUpper())
+            if (parsms != null && parsms.Length != 0 && (from x in parsms
+                where shortCut.Name.ToUpper().Contains(x.ToUpper()) || shortCut.Filepath.ToUpper().Contains(x.ToUpper()) || shortCut.FileTargetPath.ToUpper().Contains(x.ToUpper())
                 select x).Count() < 1)
             {
                 return;
             }
             // Keeps only the first shortcut seen per target path, so two links to the same program
             // yield one entry.
-            if ((from x in (IEnumerable<ShortCutModel>)r
-                where x.FileTargetPath == _temp.FileTargetPath
+            if ((from x in lstShortCuts
+                where x.FileTargetPath == shortCut.FileTargetPath
                 select x).Count() <= 0)
             {
-                r.Add(_temp);
+                lstShortCuts.Add(shortCut);
             }
         }
         /// <summary>

@@ -30,7 +30,7 @@ namespace CommonHelper.SingleClass
         {
             _lst = lst;
         }
-        private ReadOnlyCollection<Object> _lst2;
+        private ReadOnlyCollection<Object> _readOnlyLst;
         /// <summary>
         /// Wraps the caller's list without copying, so later changes to that list show through; the
         /// wrapper is built once and reused.
@@ -39,11 +39,11 @@ namespace CommonHelper.SingleClass
         {
             get 
             {
-                if (_lst2 == null)
+                if (_readOnlyLst == null)
                 {
                     if (_lst != null)
                     {
-                        return _lst2 = _lst.AsReadOnly();  
+                        return _readOnlyLst = _lst.AsReadOnly();  
                     }
                     else
                     {
@@ -53,7 +53,7 @@ namespace CommonHelper.SingleClass
                 }
                 else
                 {
-                    return _lst2; 
+                    return _readOnlyLst; 
                 }
             }
            

@@ -24,9 +24,8 @@ namespace CommonHelper.SingleClass
                 if (_ins != null)
                     return _ins;
 
-                T t = System.Reflection.Assembly.GetAssembly(typeof(T)).CreateInstance(typeof(T).ToString()) as T;
-                _ins = t;
-                return t;
+                _ins = System.Reflection.Assembly.GetAssembly(typeof(T)).CreateInstance(typeof(T).ToString()) as T;
+                return _ins;
             }
         }
 
