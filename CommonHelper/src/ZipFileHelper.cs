@@ -43,7 +43,6 @@ namespace CommonHelper
             info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
             p.StartInfo = info;
-            p.Exited += new EventHandler(ProcessExited);
             p.OutputDataReceived += new DataReceivedEventHandler(CopyErrorOutput);
             p.ErrorDataReceived += new DataReceivedEventHandler(CopyErrorOutput);
             p.EnableRaisingEvents = true;
@@ -64,10 +63,6 @@ namespace CommonHelper
         static void CopyErrorOutput(object o, DataReceivedEventArgs p)
         {
             Debug.WriteLine(p.Data);
-        }
-
-        static void ProcessExited(object o, EventArgs p)
-        {
         }
 
         #region 文件检验部分
